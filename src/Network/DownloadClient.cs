@@ -1,0 +1,234 @@
+using ZalteTec.Common;
+using ZalteTec.Models;
+using ZalteTec.Models.Enum;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices.WindowsRuntime;
+using System.Threading.Tasks;
+using Windows.Networking.BackgroundTransfer;
+using Windows.Storage;
+using Windows.Storage.Streams;
+
+namespace ZalteTec.Network
+{
+    public class DownloadClient
+    {
+        private const string DOWNLOAD_FOLDER = "ZalteTec";
+        /// <summary>
+        /// This is static, so the downloader and the list are shared by all callers.
+        /// </summary>
+        private static BackgroundDownloader Downloader = new BackgroundDownloader();
+        private static List<DownloadOperation> DownloadList = new List<DownloadOperation>();
+
+        /// <summary>
+        /// Because this is async void, callers cannot await it or catch exceptions from folder or
+        /// file creation.
+        /// </summary>
+        public static async void DownloadAsync(DownloadTask item, string filename)
+        {
+            var folder = await Windows.Storage.KnownFolders.MusicLibrary.CreateFolderAsync(DOWNLOAD_FOLDER, Windows.Storage.CreationCollisionOption.OpenIfExists);
+            var file = await folder.CreateFileAsync(filename, Windows.Storage.CreationCollisionOption.ReplaceExisting);
+
+            // The operation is created but never started, and it is removed from the list before
+            // the method returns. The only effect on the item is the status change.
+            var task = Downloader.CreateDownload(new Uri(item.href3), file);
+            DownloadList.Add(task);
+            try
+            {
+                item.Status = DownloadStatus.Start;
+            }
+            catch (Exception)
+            {
+                item.Status = DownloadStatus.Failed;
+            }
+            DownloadList.Remove(task);
+        }
+
+        public void DownloadFile(DownloadTask task, System.EventHandler completedCallback)
+        {
+            System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.CreateHttp(task.href3);
+            request.Method = "GET";
+            request.CookieContainer = new System.Net.CookieContainer();
+            System.Net.CookieCollection myCookieCollection = new System.Net.CookieCollection
+            {
+                new System.Net.Cookie("zaltetec_uin", "34567890"),
+                new System.Net.Cookie("zaltetec_key", "34567890"),
+                new System.Net.Cookie("zaltetec_fromtag", "31")
+            };
+            request.CookieContainer.Add(request.RequestUri, myCookieCollection);
+            var state = new RequestState
+            {
+                Request = request,
+                Task = task,
+                OnCompleted = completedCallback
+            };
+
+            request.BeginGetResponse(new AsyncCallback(handleResponseAsync), state);
+            // This is logged after the request has been started, so the callback can already be
+            // running.
+            ZalteTec.Common.LogService.Log("Download Begin", $"URL:{request.RequestUri.ToString()}, LocalPath:{task.FileName}");
+        }
+        private async void handleResponseAsync(IAsyncResult asyncResult)
+        {
+            var downloadTask = asyncResult.AsyncState as RequestState;
+            var task = downloadTask.Task;
+            // An abort requested before the response arrives is honoured without calling
+            // EndGetResponse, so no file is created.
+            if (task.IsAbort)
+            {
+                ChangeTaskStaus(task, DownloadStatus.Stop);
+                return;
+            }
+
+            var request = (System.Net.HttpWebRequest)downloadTask.Request;
+            try
+            {
+                using (var webResponse = (System.Net.HttpWebResponse)request.EndGetResponse(asyncResult))
+                {
+                    //Download
+                    byte[] buffer = new byte[4096];
+                    var folder = await Windows.Storage.KnownFolders.MusicLibrary.CreateFolderAsync(DOWNLOAD_FOLDER, Windows.Storage.CreationCollisionOption.OpenIfExists);
+                    // ReplaceExisting overwrites any earlier file with the same name before any
+                    // data is received.
+                    var file = await folder.CreateFileAsync(task.FileName, Windows.Storage.CreationCollisionOption.ReplaceExisting);
+                    using (var random = await file.OpenAsync(FileAccessMode.ReadWrite))
+                    {
+                        using (var output = random.GetOutputStreamAt(0))
+                        {
+                            using (var dataWriter = new DataWriter(output))
+                            {
+                                ChangeTaskStaus(task, DownloadStatus.Start);
+
+                                using (Stream input = webResponse.GetResponseStream())
+                                {
+                                    System.Action setProgress = null;
+                                    int totalSize = 0;
+                                    var length = input.Read(buffer, 0, buffer.Length);
+                                    while (length > 0)
+                                    {
+                                        // The abort flag is checked once per 4096-byte chunk.
+                                        // Stopping returns early, which leaves a partially created
+                                        // file in the folder.
+                                        if (task.IsAbort)
+                                        {
+                                            ChangeTaskStaus(task, DownloadStatus.Stop);
+                                            return;
+                                        }
+                                        // WriteBuffer only stages the bytes in the writer's
+                                        // memory. Nothing reaches the file until StoreAsync runs,
+                                        // so the whole track is held in memory until the end.
+                                        dataWriter.WriteBuffer(buffer.AsBuffer(0, length));
+
+                                        totalSize += length;
+                                        if (setProgress == null)
+                                        {
+                                            // The lambda is built once but captures totalSize, so
+                                            // each dispatcher run reads the count at the time it
+                                            // executes, not at the time it was queued. For
+                                            // example, with ContentLength 8192, after two
+                                            // 4096-byte reads it yields 100.0.
+                                            setProgress = () =>
+                                            {
+                                                // If the response gives no length, ContentLength is
+                                                // -1 and the result is negative, so the completion
+                                                // check above never passes.
+                                                task.ProgressValue = totalSize * 100.0 / webResponse.ContentLength;
+                                            };
+                                        }
+                                        UIHelper.RunInDispatcher(this, setProgress);
+                                        length = input.Read(buffer, 0, buffer.Length);
+                                    }
+
+                                    // Success is judged only by the final progress value, set on
+                                    // the dispatcher from a shared closure. A stream that ends
+                                    // early leaves it below 100, so the task is marked Failed and
+                                    // the buffered bytes are never stored. The value can only be
+                                    // exactly 100 if totalSize equals ContentLength.
+                                    if (task.ProgressValue != 100)
+                                    {
+                                        ChangeTaskStaus(task, DownloadStatus.Failed);
+                                        await ZalteTec.Common.LogService.Error("Download Failed", $"ERROR MSG：{"ProgressValue！=100，说明流被异常关闭"}, URL:{request.RequestUri.ToString()}, ProgressValue:{task.ProgressValue}, LocalPath:{task.FileName}");
+                                    }
+                                    else
+                                    {
+                                        // The order matters here. Store pushes the staged bytes
+                                        // into the output stream, and Flush commits them to the
+                                        // file. Detach then keeps the writer's dispose from
+                                        // closing the output stream, which its own using block
+                                        // disposes.
+                                        await dataWriter.StoreAsync();
+                                        await output.FlushAsync();
+                                        dataWriter.DetachStream();
+
+                                        string newPath = file.Path;
+                                        UIHelper.RunInDispatcher(this, () =>
+                                        {
+                                            task.LocalPath = newPath;
+                                            task.Status = DownloadStatus.Completed;
+                                        });
+
+                                        // This is invoked on the response thread, not the
+                                        // dispatcher, so it may run before LocalPath and Completed
+                                        // are set on the task.
+                                        downloadTask.OnCompleted(task, null);
+
+                                        await ZalteTec.Common.LogService.Log("Download Completed", $"URL:{request.RequestUri.ToString()}, LocalPath:{newPath}");
+
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any failure while requesting, opening the file or reading lands here. The error
+                // log call is not awaited.
+                ChangeTaskStaus(task, DownloadStatus.Failed);
+                ZalteTec.Common.LogService.Error("Download Failed", $"ERROR MSG：{ex.Message}, URL:{request.RequestUri.ToString()}, LocalPath:{task.FileName}");
+            }
+        }
+
+        private void WriteFile(DataWriter dataWriter, Stream input, DownloadTask downloadTask)
+        {
+            System.Action setProgress = null;
+            byte[] buffer = new byte[4096];
+            int totalSize = 0;
+            var length = input.Read(buffer, 0, buffer.Length);
+            while (length > 0)
+            {
+                if (downloadTask.IsAbort)
+                {
+                    ChangeTaskStaus(downloadTask, DownloadStatus.Stop);
+                    return;
+                }
+                dataWriter.WriteBuffer(buffer.AsBuffer(0, length));
+
+                totalSize += length;
+                if (setProgress == null)
+                {
+                    setProgress = () =>
+                    {
+                        // This reads input.Length, which requires a seekable stream.
+                        downloadTask.ProgressValue = totalSize * 100.0 / input.Length;
+                    };
+                }
+                UIHelper.RunInDispatcher(this, setProgress);
+                length = input.Read(buffer, 0, buffer.Length);
+            }
+        }
+
+        /// <summary>
+        /// The status is always set on the UI dispatcher, because the task may be bound to the UI.
+        /// </summary>
+        private void ChangeTaskStaus(DownloadTask task, DownloadStatus status)
+        {
+            UIHelper.RunInDispatcher(this, () =>
+           {
+               task.Status = status;
+           });
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+using ZalteTec.Models;
+using ZalteTec.Common;
+using Windows.Storage;
+
+namespace ZalteTec.ViewModels
+{
+	public partial class SearchViewModel : BaseViewModel
+	{
+		public bool IsEmpty
+		{
+			get
+			{
+				return this.SongList.Count==0;
+			}
+		}
+		/// <summary>
+		/// True only when there are songs and a non-empty keyword. IsEmpty looks at the list alone.
+		/// </summary>
+		public bool HasResult
+		{
+			get 
+			{ 
+				return this.SongList.Count > 0 && !string.IsNullOrEmpty(this.Keyword); 
+			}
+		}
+		string keyWord;
+		public string Keyword 
+		{
+			get { return keyWord; }
+			set
+			{
+				if (keyWord != value)
+				{
+					keyWord = value;
+					NotifyPropertyChanged("Keyword");
+				}
+			}
+		}
+
+		List<SongInfo> songList=new List<SongInfo>();
+		public List<SongInfo> SongList 
+		{
+			get { return songList; }
+			set
+			{
+				songList = value;
+				NotifyPropertyChanged("SongList");
+			}
+		}
+
+		public bool ShowShare { get { return false; } }
+		public bool ShowFavourite { get { return false; } }
+
+		Random randomSong = new Random();
+
+		/// <summary>
+		/// Null when the list is empty.
+		/// </summary>
+		public SongInfo RandomSong
+		{
+			get
+			{
+				if(this.SongList.Count>0)
+				{
+					// The upper bound is exclusive, so with 5 songs num is 0 to 4.
+					var num=randomSong.Next(0, this.SongList.Count);
+					return this.SongList[num];
+				}
+				return null;
+			}
+		}
+	}
+}
