@@ -84,13 +84,13 @@ namespace ZalteTec
             }
             // The action runs at High priority on the dispatcher's thread; a null action does
             // nothing.
-            Dispatcher.Invoke(CoreDispatcherPriority.High, (obj, args) =>
+            Dispatcher.RunAsync(CoreDispatcherPriority.High, () =>
                                                                {
                                                                    if (action != null)
                                                                    {
                                                                        action();
                                                                    }
-                                                               }, sender, null);
+                                                               });
         }
 
         /// <summary>
@@ -102,13 +102,13 @@ namespace ZalteTec
             {
                 return;
             }
-            dependencyObj.Dispatcher.Invoke(CoreDispatcherPriority.High, (obj, args) =>
+            dependencyObj.Dispatcher.RunAsync(CoreDispatcherPriority.High, () =>
             {
                 if (action != null)
                 {
                     action();
                 }
-            }, sender, null);
+            });
         }
 
         /// <summary>

@@ -58,12 +58,12 @@ namespace ZalteTec.Controls
         /// <summary>
         /// The close button is shown only while the pointer is over the header.
         /// </summary>
-        private void TabHeaderButton_PointerExited(object sender, PointerEventArgs e)
+        private void TabHeaderButton_PointerExited(object sender, PointerRoutedEventArgs e)
         {
             btnClose.Visibility = Visibility.Collapsed;
         }
 
-        private void TabHeaderButton_PointerEntered(object sender, PointerEventArgs e)
+        private void TabHeaderButton_PointerEntered(object sender, PointerRoutedEventArgs e)
         {
             btnClose.Visibility = Visibility.Visible;
         }

@@ -180,13 +180,13 @@ namespace ZalteTec.Controls
         /// While the pointer is over the button, the countdown is cancelled and reset, so the
         /// button stays visible. Leaving the button restarts it from the skipped first tick.
         /// </summary>
-        void _contentPresenter_PointerEntered(object sender, Windows.UI.Xaml.Input.PointerEventArgs e)
+        void _contentPresenter_PointerEntered(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
         {
             if (IsTextShow) return;
             isStart = false;
             collapseTimer.Stop();
         }
-        void _contentPresenter_PointerExited(object sender, Windows.UI.Xaml.Input.PointerEventArgs e)
+        void _contentPresenter_PointerExited(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
         {
             if (IsTextShow) return;
             collapseTimer.Start();

@@ -72,7 +72,7 @@ namespace ZalteTec.UserControls
             viewModel.LoginWithCaptcha(tbCaptcha.Text);
             progressBar.Visibility = Visibility.Visible;
         }
-        private void tbPassword_KeyUp(object sender, KeyEventArgs e)
+        private void tbPassword_KeyUp(object sender, KeyRoutedEventArgs e)
         {
             if (e.Key != VirtualKey.Enter)
                 return;
@@ -80,7 +80,7 @@ namespace ZalteTec.UserControls
             // ignores its arguments, so nulls are passed.
             LoginButton_Click(null, null);
         }
-        private void tbCaptcha_KeyUp(object sender, KeyEventArgs e)
+        private void tbCaptcha_KeyUp(object sender, KeyRoutedEventArgs e)
         {
             if (e.Key != VirtualKey.Enter)
                 return;

@@ -115,10 +115,10 @@ namespace ZalteTec.UserControls
                     copyList.Add(new LyricLine(0, string.Empty));
                 }
  
-                lbxLyric.Dispatcher.Invoke(Windows.UI.Core.CoreDispatcherPriority.Normal, (obj, args) =>
+                lbxLyric.Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () =>
                 {
                     lbxLyric.ItemsSource = copyList;
-                }, lbxLyric, null);
+                });
 
                 tbNullText.Visibility = Visibility.Collapsed;
                 lbxLyric.Visibility = Visibility.Visible;
@@ -130,13 +130,13 @@ namespace ZalteTec.UserControls
             }
             else
             {
-                lbxLyric.Dispatcher.Invoke(Windows.UI.Core.CoreDispatcherPriority.Normal, (obj, args) =>
+                lbxLyric.Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () =>
                 {
                     lbxLyric.ItemsSource = null;
 
                     lbxLyric.Visibility = Visibility.Collapsed;
                     tbNullText.Visibility = Visibility.Visible;
-                }, lbxLyric, null);
+                });
             }
         }
 

@@ -132,7 +132,7 @@ namespace ZalteTec.UserControls
 
             // The controls are reset through the dispatcher at high priority because Reset is also
             // reached from player event callbacks.
-            base.Dispatcher.Invoke(Windows.UI.Core.CoreDispatcherPriority.High, delegate
+            base.Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.High, delegate
             {
                 // Zeroing the duration first makes the ValueChanged raised by the slider reset
                 // return early instead of seeking the player.
@@ -141,7 +141,7 @@ namespace ZalteTec.UserControls
                 this.progressPlay.Value = 0;
                 this.tbDuration.Text = "00:00";
                 this.tbPosition.Text = "00:00";
-            }, this, null);
+            });
         }
 
         public bool Resume()
@@ -205,7 +205,7 @@ namespace ZalteTec.UserControls
 
             double position = this.Player.GetCurrentTime();
 
-            base.Dispatcher.Invoke(Windows.UI.Core.CoreDispatcherPriority.High, delegate
+            base.Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.High, delegate
             {
                 try
                 {
@@ -218,7 +218,7 @@ namespace ZalteTec.UserControls
                     // An ArgumentException from the new value stops the timer and clears CanPlay.
                     this.Pause();
                 }
-            }, this, null);
+            });
         }
 
         private void Player_PlayEventChanged(object sender, PlayerStateEventArgs e)

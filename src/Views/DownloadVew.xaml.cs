@@ -149,9 +149,9 @@ namespace ZalteTec.Views
                 // Pause, Stop and Failed show "开始", and any other status keeps "暂停".
                 option = new UICommand("暂停", (o) =>
                 {
-                    Dispatcher.InvokeAsync(CoreDispatcherPriority.High, (obj, args) => {
+                    Dispatcher.RunAsync(CoreDispatcherPriority.High, () => {
                         this.viewModel.PauseOrStart(task);
-                    }, this, null);
+                    });
                 });
                 switch (task.Status)
                 {
@@ -170,7 +170,7 @@ namespace ZalteTec.Views
 
             menu.Commands.Add(new UICommand("删除", (o) =>
             {
-                Dispatcher.InvokeAsync(CoreDispatcherPriority.High, (obj, args) => {
+                Dispatcher.RunAsync(CoreDispatcherPriority.High, () => {
                     MessageBox.Show($"你确定要取消下载 {task.title} 吗", new Action<bool?>(confirm => {
                         // The task is deleted only when the dialog returns true.
                         if (confirm.Value)
@@ -178,7 +178,7 @@ namespace ZalteTec.Views
                             this.viewModel.Delete(task);
                         }
                     }));
-                }, this, null);
+                });
             }));
 
             // The menu is placed at the bounds of the button that was clicked.

@@ -105,7 +105,7 @@ namespace ZalteTec.Views
             tbLoginMsg.Text = "登录中...";
         }
 
-        private void tbPassword_KeyUp(object sender, Windows.UI.Xaml.Input.KeyEventArgs e)
+        private void tbPassword_KeyUp(object sender, Windows.UI.Xaml.Input.KeyRoutedEventArgs e)
         {
             if (e.Key != Windows.System.VirtualKey.Enter) return;
             // Called with null sender and args; LoginButton_Click reads neither, so the Enter key
@@ -132,7 +132,7 @@ namespace ZalteTec.Views
             progressBar.Visibility = Visibility.Visible;
         }
 
-        private void tbCaptcha_KeyUp(object sender, Windows.UI.Xaml.Input.KeyEventArgs e)
+        private void tbCaptcha_KeyUp(object sender, Windows.UI.Xaml.Input.KeyRoutedEventArgs e)
         {
             if (e.Key != Windows.System.VirtualKey.Enter) return;
             CaptchaButton_Click(null, null);
@@ -161,12 +161,12 @@ namespace ZalteTec.Views
                 {
                     // The menu command callback is marshalled back through the dispatcher before
                     // the view model is touched.
-                    this.Dispatcher.InvokeAsync(CoreDispatcherPriority.Normal, (obj, args) =>
+                    this.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                     {
                         // The song is captured from the button's Tag when the menu opens, so the
                         // command adds that row even if the list selection differs.
                         viewModel.AddToPlayList(new List<SongInfo> { song });
-                    }, this, null);
+                    });
                 }));
             await menu.ShowForSelectionAsync(UIHelper.GetElementRect(btn));
 
@@ -199,7 +199,7 @@ namespace ZalteTec.Views
             this.loginPanel.Visibility = Visibility.Visible;
         }
 
-        async private void Grid_PointerPressed(object sender, Windows.UI.Xaml.Input.PointerEventArgs e)
+        async private void Grid_PointerPressed(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
         {
             DragDropBehavior behavior = new DragDropBehavior();
             

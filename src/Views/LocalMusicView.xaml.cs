@@ -204,7 +204,7 @@ namespace ZalteTec.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Folder_PointerPressed(object sender, PointerEventArgs e)
+        private void Folder_PointerPressed(object sender, PointerRoutedEventArgs e)
         {
             Grid grid = sender as Grid;
             // Only album and artist covers react; the same value is written back to ViewType so
@@ -309,15 +309,15 @@ namespace ZalteTec.Views
             menu.Commands.Add(new UICommand("添加到我的列表", (o) => {
                 // Menu commands are raised outside the page's UI flow, so changes to the view
                 // model and visibility are queued on the dispatcher at high priority.
-                this.Dispatcher.InvokeAsync(CoreDispatcherPriority.High,
-                (obj, args) => 
+                this.Dispatcher.RunAsync(CoreDispatcherPriority.High,
+                () => 
                 {
                     viewModel.AddToPlayList(new List<SongInfo>() { song});
-                 }, this, null);
+                 });
             }));
             menu.Commands.Add(new UICommand("从列表中删除",(o) => {
-                this.Dispatcher.InvokeAsync(CoreDispatcherPriority.High,
-                (obj, args) =>
+                this.Dispatcher.RunAsync(CoreDispatcherPriority.High,
+                () =>
                 {
                     viewModel.Delete(song);
                     // After a deletion the file list is shown only while it still holds songs;
@@ -332,7 +332,7 @@ namespace ZalteTec.Views
                         filePlaylist.Visibility = Windows.UI.Xaml.Visibility.Collapsed;
                         openBtnPanel.Visibility = Windows.UI.Xaml.Visibility.Visible;
                     }
-                }, this, null);
+                });
 
             }));
             // The menu opens next to the button that was clicked, and song is the item bound to
@@ -340,7 +340,7 @@ namespace ZalteTec.Views
             await menu.ShowForSelectionAsync(UIHelper.GetElementRect(popupBtn));
         }
 
-        private async void DargLing_PointerPressed(object sender, PointerEventArgs e)
+        private async void DargLing_PointerPressed(object sender, PointerRoutedEventArgs e)
         {
             DragDropBehavior dargDrop = new DragDropBehavior();
             DataTemplate allowDropTemplate= UIHelper.GetResource("AllowDropTemplate") as DataTemplate;

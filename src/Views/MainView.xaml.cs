@@ -416,9 +416,9 @@ namespace ZalteTec.Views
                     new UICommandInvokedHandler((o) =>
             {
 
-                Dispatcher.Invoke(CoreDispatcherPriority.High, (obj, args) =>
+                Dispatcher.RunAsync(CoreDispatcherPriority.High, () =>
                 {
-                }, this, null);
+                });
 
             })
             ));

@@ -66,10 +66,10 @@ namespace ZalteTec.Views
             {
                 // The popup command callback may run off the UI thread, so the delete is
                 // marshalled back through the dispatcher. The returned task is not awaited.
-                Dispatcher.InvokeAsync(Windows.UI.Core.CoreDispatcherPriority.High, (obj, args) =>
+                Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.High, () =>
                 {
                     viewModel.DeleteFromPlayList(song);
-                }, this, null);
+                });
             }));            
             // Anchors the menu to the button's rectangle; the Tag cast above assumes the sender is
             // a Button bound to a SongInfo.
@@ -128,7 +128,7 @@ namespace ZalteTec.Views
             viewModel.Play();
         }
 
-        private async void Grid_PointerPressed(object sender, PointerEventArgs e)
+        private async void Grid_PointerPressed(object sender, PointerRoutedEventArgs e)
         {
             var dragWrapper = new DragDropBehavior();
             var allowDragTemplate = UIHelper.GetResource("AllowDropTemplate") as DataTemplate;

@@ -79,7 +79,7 @@ namespace ZalteTec.Views
             viewModel.Pause();
         }
 
-        private void ItemGridView_PointerPressed(object sender, PointerEventArgs e)
+        private void ItemGridView_PointerPressed(object sender, PointerRoutedEventArgs e)
         {
             // A category tap only acts while the song list column is collapsed; checking the
             // toggle opens it through OpenClose_Checked.
@@ -110,11 +110,11 @@ namespace ZalteTec.Views
             {
                 // The menu command runs from the popup's own callback, so the playlist change is
                 // queued on the UI dispatcher at high priority.
-                Dispatcher.InvokeAsync(Windows.UI.Core.CoreDispatcherPriority.High,
-          new Windows.UI.Core.InvokedHandler((obj, args) =>
+                Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.High,
+          new Windows.UI.Core.DispatchedHandler(() =>
           {
               viewModel.AddToPlayList(new List<SongInfo> { song });
-          }), this, null);
+          }));
             }));
             // The menu is anchored to the tapped button's rectangle so it opens beside the song's
             // row.
@@ -154,7 +154,7 @@ namespace ZalteTec.Views
             viewModel.FlushRandMusicTypes();
         }
 
-        private async void Grid_PointerPressed(object sender, PointerEventArgs e)
+        private async void Grid_PointerPressed(object sender, PointerRoutedEventArgs e)
         {
             var behavior = new DragDropBehavior();
             Grid border = sender as Grid;

@@ -59,17 +59,17 @@ namespace ZalteTec.Views
 			{
 				// The menu command queues the download on the button's dispatcher at normal
 				// priority.
-				btn.Dispatcher.InvokeAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, (obj, args) =>
+				btn.Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () =>
 				{
 					viewModel.DownloadSong(song);
-				}, this, null);
+				});
 			}));
 			menu.Commands.Add(new UICommand("添加到我的列表", (o) =>
 			{
-				btn.Dispatcher.InvokeAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, (obj, args) =>
+				btn.Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () =>
 				{
 					viewModel.AddToPlayList(new List<SongInfo> { song }, false);
-				}, this, null);
+				});
 			}));
 
 			// The menu is placed over the button's rectangle, and the await ends when it is

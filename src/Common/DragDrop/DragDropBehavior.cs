@@ -61,7 +61,7 @@ namespace ZalteTec.Common.DragDrop
             return true;
         }
 
-        public async Task<bool> DoDrag(DragParam dargParam, PointerEventArgs e)
+        public async Task<bool> DoDrag(DragParam dargParam, PointerRoutedEventArgs e)
         {
             _dragParam = dargParam;
 
@@ -136,19 +136,19 @@ namespace ZalteTec.Common.DragDrop
         /// press is treated as a tap.
         /// </summary>
         bool IsCancel;
-        void AssociatedObject_PointerExited(object sender, Windows.UI.Xaml.Input.PointerEventArgs e)
+        void AssociatedObject_PointerExited(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
         {
             IsCancel = true;
             DragObject = null;
         }
 
-        void AssociatedObject_PointerReleased(object sender, Windows.UI.Xaml.Input.PointerEventArgs e)
+        void AssociatedObject_PointerReleased(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
         {
             IsCancel = true;
             DragObject = null;
         }
 
-        void AssociatedObject_PointerCanceled(object sender, Windows.UI.Xaml.Input.PointerEventArgs e)
+        void AssociatedObject_PointerCanceled(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
         {
             IsCancel = true;
             DragObject = null;
@@ -159,7 +159,7 @@ namespace ZalteTec.Common.DragDrop
         /// it to the root panel and captures the pointer so that later moves and the release go to
         /// the preview.
         /// </summary>
-        void AssociatedObject_PointerPressed(object sender, PointerEventArgs e)
+        void AssociatedObject_PointerPressed(object sender, PointerRoutedEventArgs e)
         {
             if (!CanDrag)
                 return;
@@ -189,17 +189,17 @@ namespace ZalteTec.Common.DragDrop
         /// <summary>
         /// Losing capture ends the drag without any drop call.
         /// </summary>
-        void DragObject_PointerCaptureLost(object sender, PointerEventArgs e)
+        void DragObject_PointerCaptureLost(object sender, PointerRoutedEventArgs e)
         {
             Dispose();
         }
 
-        void DragObject_PointerCanceled(object sender, PointerEventArgs e)
+        void DragObject_PointerCanceled(object sender, PointerRoutedEventArgs e)
         {
             Dispose();
         }
 
-        void DragObject_PointerMoved(object sender, PointerEventArgs e)
+        void DragObject_PointerMoved(object sender, PointerRoutedEventArgs e)
         {
             if (!_isDragging)
                 return;
@@ -242,7 +242,7 @@ namespace ZalteTec.Common.DragDrop
         }
         bool IsInTarget;
 
-        void DragObject_PointerReleased(object sender, PointerEventArgs e)
+        void DragObject_PointerReleased(object sender, PointerRoutedEventArgs e)
         {
             if (!CanDrag || !_isDragging) { return; }
             _isDragging = false;

@@ -44,7 +44,7 @@ namespace ZalteTec.Views.Snap
         /// <summary>
         /// Dragging takes the view model's current multi-selection, not the item under the pointer.
         /// </summary>
-        async private void Grid_PointerPressed(object sender, PointerEventArgs e)
+        async private void Grid_PointerPressed(object sender, PointerRoutedEventArgs e)
         {
             DragParam param = new DragParam
            {
