@@ -135,8 +135,8 @@ namespace ZalteTec
             else
             {
                 await Common.LogService.Log("Window.Current.Content is not NULL");
-                // When the app is already running, only file activation does anything; a repeated
-                // launch or search activation leaves the current page as it is.
+                // When the app is already running, file and search activation reach the main page;
+                // a repeated launch leaves the current page as it is.
                 if (args is FileActivatedEventArgs)
                 {
                     await Common.LogService.Log("Activated by File");
@@ -144,6 +144,10 @@ namespace ZalteTec
                     // If the content is not an IRootPage, the cast yields null and ActiveByFile
                     // does nothing.
                     ActiveByFile(Window.Current.Content as IRootPage, args as FileActivatedEventArgs);
+                }
+                else if (args is SearchActivatedEventArgs && Window.Current.Content is MainPage)
+                {
+                    (Window.Current.Content as MainPage).SetKeyword((args as SearchActivatedEventArgs).QueryText);
                 }
             }
         }
@@ -159,7 +163,7 @@ namespace ZalteTec
         {
         }
 
-        async void App_UnhandledException(object sender, UnhandledExceptionEventArgs e)
+        async void App_UnhandledException(object sender, Windows.UI.Xaml.UnhandledExceptionEventArgs e)
         {
             // The exception is only logged; e.Handled is never set.
             await Common.LogService.Log("App_UnhandledException", e.Message);
@@ -188,6 +192,7 @@ namespace ZalteTec
                 return;
 
             _contentLoaded = true;
+            global::Windows.UI.Xaml.Application.LoadComponent(this, new global::System.Uri("ms-appx:///App.xaml"), global::Windows.UI.Xaml.Controls.Primitives.ComponentResourceLocation.Application);
         }
 
         /// <summary>

@@ -23,10 +23,14 @@ namespace ZalteTec
         /// dismissed flag, so the page is swapped in on the UI thread instead of inside the
         /// Dismissed handler.
         /// </summary>
-        public ExtendedSplash(SplashScreen Splash, bool loadState)
+        public ExtendedSplash(IActivatedEventArgs args, bool loadState)
         {
-            splash = Splash;
+            argument = args;
+            splash = args.SplashScreen;
             this.InitializeComponent();
+            // The manifest's splash image, placed where the system splash screen shows it.
+            extendedSplashImage.Source = new BitmapImage(new Uri("ms-appx:///Images/SplashScreen.png"));
+            ExtendedSplash_OnResize(null, null);
             this.Loaded += ExtendedSplash_Loaded;
             // The Dismissed event only sets a flag; the timer tick acts on it later.
             splash.Dismissed += dismissedEventHandler;

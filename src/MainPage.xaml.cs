@@ -44,7 +44,7 @@ namespace ZalteTec
             if (_displayHandler == null)
                 _displayHandler = Page_OrientationChanged;
             DisplayProperties.OrientationChanged += _displayHandler;
-            ApplicationView.GetForCurrentView().ViewStateChanged += MainPage_ViewStateChanged;
+            Window.Current.SizeChanged += MainPage_ViewStateChanged;
             // Applies the layout right away instead of waiting for the first change event.
             SetCurrentOrientation(this);
         }
@@ -53,9 +53,9 @@ namespace ZalteTec
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             DisplayProperties.OrientationChanged -= _displayHandler;
-            ApplicationView.GetForCurrentView().ViewStateChanged -= MainPage_ViewStateChanged;
+            Window.Current.SizeChanged -= MainPage_ViewStateChanged;
         }
-        private void MainPage_ViewStateChanged(ApplicationView sender, ApplicationViewStateChangedEventArgs args)
+        private void MainPage_ViewStateChanged(object sender, Windows.UI.Core.WindowSizeChangedEventArgs args)
         {
             SetCurrentOrientation(this);
         }

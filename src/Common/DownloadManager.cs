@@ -49,6 +49,9 @@ namespace ZalteTec.Common
                 return;
             // Cleared so a task stopped earlier can run again.
             task.IsAbort = false;
+            // Counted as running at once, so a second Excute before the response arrives neither
+            // starts this task again nor goes past MAX_COUNT.
+            task.Status = DownloadStatus.Start;
             if (string.IsNullOrWhiteSpace(task.FileName))
             {
                 task.FileName = GetFileName(task);

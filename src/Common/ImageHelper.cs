@@ -1,3 +1,4 @@
+using System;
 using Windows.UI.Xaml.Media.Imaging;
 
 namespace ZalteTec.Common

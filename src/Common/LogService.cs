@@ -19,7 +19,7 @@ namespace ZalteTec.Common
         /// <summary>
         /// 普通日志
         /// </summary>
-        public static async Task Log(string title, string message)
+        public static async Task Log(string title, string message = "")
         {
             // While IsLog is false, both Log and Error return before touching storage.
             if (!IsLog) return;

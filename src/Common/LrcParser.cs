@@ -97,6 +97,8 @@ namespace ZalteTec.Common
                         parseLine(line.Trim(), ref listLyricLine);
                     }
                     strReader.Dispose();
+                    // [offset:] is in ms; a positive offset shows the lyrics earlier.
+                    listLyricLine.ForEach(x => x.BeginTime -= mOffset);
                     listLyricLine.Sort(mLineComparator);
                 }
                 catch (Exception)

@@ -14,7 +14,7 @@ namespace ZalteTec.Common
             {
                 return -1;
             }
-            return 1;
+            return line1.BeginTime > line2.BeginTime ? 1 : 0;
         }
     }
 }

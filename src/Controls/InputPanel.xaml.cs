@@ -1,7 +1,6 @@
 using System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
-using ZalteTec.Res;
 
 namespace ZalteTec.Controls
 {

@@ -1,4 +1,3 @@
-using ZalteTec.Res;
 using System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;

@@ -1,5 +1,4 @@
 using ZalteTec.Common;
-using ZalteTec.Helper;
 using System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
@@ -41,6 +40,12 @@ namespace ZalteTec.Controls
             this.SetValue(Canvas.LeftProperty, left);
             this.SetValue(Canvas.TopProperty, top);
             Start();
+        }
+
+        public PopupTips()
+        {
+            this.InitializeComponent();
+            this.Loaded += PopupTips_Loaded;
         }
 
         /// <summary>

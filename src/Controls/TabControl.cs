@@ -91,6 +91,59 @@ namespace ZalteTec.Controls
         }
 
         /// <summary>
+        /// Moves each TabContent item into the content row of the root grid and gives it a header
+        /// button showing its ShowName; headers and contents share indexes. The first tab starts
+        /// shown and current. Each story holds the incoming page's slide first and its fade-in
+        /// second.
+        /// </summary>
+        protected override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            headPanel = GetTemplateChild("PART_Head") as StackPanel;
+            contentGrid = GetTemplateChild("PART_RootElement") as Grid;
+
+            ToRight_story = contentGrid.Resources["ToRight_story"] as Storyboard;
+            ToLeft_story = contentGrid.Resources["ToLeft_story"] as Storyboard;
+
+            LeftToCenter = ToRight_story.Children[0] as DoubleAnimation;
+            ToRightOpcity = ToRight_story.Children[1] as DoubleAnimation;
+
+            RightToCenter = ToLeft_story.Children[0] as DoubleAnimation;
+            ToLeftOpcity = ToLeft_story.Children[1] as DoubleAnimation;
+
+            ToRight_story.Completed += Storyboard_Completed;
+            ToLeft_story.Completed += Storyboard_Completed;
+
+            TabContents = new List<TabContent>();
+            TabHeaders = new List<TabHeaderButton>();
+            foreach (object obj in Items)
+            {
+                TabContent tabContent = obj as TabContent;
+                if (tabContent != null)
+                {
+                    tabContent.SetValue(Grid.RowProperty, 1);
+                    TabHeaderButton tbBtn = new TabHeaderButton();
+                    tbBtn.HeaderText = tabContent.ShowName;
+                    tbBtn.CanClose = tabContent.CanClose;
+                    tbBtn.CloseEvent = (s, e) => CloseTab(tbBtn);
+                    tbBtn.Click += tbBtn_Click;
+                    headPanel.Children.Add(tbBtn);
+                    contentGrid.Children.Add(tabContent);
+                    TabContents.Add(tabContent);
+                    TabHeaders.Add(tbBtn);
+                }
+            }
+            CurrentIndex = 0;
+            LastIndex = 0;
+            for (int i = 0; i < TabContents.Count; i++)
+            {
+                TabContents[i].Visibility = i == 0 ? Visibility.Visible : Visibility.Collapsed;
+            }
+            if (TabHeaders.Count > 0)
+                TabHeaders[0].IsCurrentTab = true;
+        }
+
+        /// <summary>
         /// Marks only the clicked header as current, then switches content to that header's tab.
         /// Called directly with a null event by SetCurrent and Back.
         /// </summary>

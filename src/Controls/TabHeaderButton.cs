@@ -56,6 +56,28 @@ namespace ZalteTec.Controls
         }
 
         /// <summary>
+        /// HeaderText is copied into the header once, here. The close button is hooked always, but
+        /// only a closable header shows it on hover.
+        /// </summary>
+        protected override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            tbHeader = GetTemplateChild("tbHeader") as TextBlock;
+            btnClose = GetTemplateChild("btnClose") as Button;
+            tbHeader.Text = HeaderText;
+            if (IsCurrentTab)
+            {
+                tbHeader.Foreground = CheckBrush;
+            }
+            btnClose.Click += btnClose_Click;
+            if (CanClose)
+            {
+                this.PointerEntered += TabHeaderButton_PointerEntered;
+                this.PointerExited += TabHeaderButton_PointerExited;
+            }
+        }
+
+        /// <summary>
         /// The close button is shown only while the pointer is over the header.
         /// </summary>
         private void TabHeaderButton_PointerExited(object sender, PointerRoutedEventArgs e)

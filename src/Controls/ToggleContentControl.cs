@@ -76,6 +76,13 @@ namespace ZalteTec.Controls
 
         private bool IsOn = false;
 
+        public ToggleContentControl()
+        {
+            this.DefaultStyleKey = typeof(ToggleContentControl);
+            this.Loaded += ToggleContentControl_Loaded;
+            this.Unloaded += ToggleContentControl_Unloaded;
+        }
+
         protected override void OnApplyTemplate()
         {
             base.OnApplyTemplate();

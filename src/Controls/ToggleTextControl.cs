@@ -92,7 +92,12 @@ namespace ZalteTec.Controls
         /// </summary>
         Action LoadedAcion;
 
-
+        public ToggleTextControl()
+        {
+            this.DefaultStyleKey = typeof(ToggleTextControl);
+            this.Loaded += ToggleTextControl_Loaded;
+            this.Unloaded += ToggleTextControl_Unloaded;
+        }
 
         protected override void OnApplyTemplate()
         {

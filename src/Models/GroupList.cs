@@ -1,5 +1,4 @@
 using ZalteTec.Common;
-using ZalteTec.Constants;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using Windows.Data.Xml.Dom;

@@ -6,8 +6,7 @@ using Windows.UI.Xaml.Media;
 namespace ZalteTec.Models
 {
     /// <summary>
-    /// Only SongWord and BeginTime are serialized; the brush is rebuilt as white on first read
-    /// after deserialization.
+    /// Only SongWord and BeginTime are serialized; the brush is created white on first read.
     /// </summary>
     [System.Runtime.Serialization.DataContract]
     public class LyricLine : INotifyPropertyChanged
@@ -25,8 +24,8 @@ namespace ZalteTec.Models
         {
             get
             {
-                // Deserialization skips the constructor, so this lazy default keeps the brush
-                // non-null.
+                // Neither the constructor nor deserialization sets the brush, so this lazy
+                // default keeps it non-null.
                 if (foregroundColor == null)
                     foregroundColor = new SolidColorBrush(Colors.White);
 
@@ -48,8 +47,6 @@ namespace ZalteTec.Models
         {
             BeginTime = time;
             SongWord = text;
-            SolidColorBrush brush = new SolidColorBrush(Colors.White);
-            ForegroundColor = brush;
         }
 
         public void NotifyPropertyChanged(string propertyName)

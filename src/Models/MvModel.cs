@@ -1,8 +1,6 @@
-using ZalteTec.MusicData.Actions;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using ModernXaml.Controls;
 
 namespace ZalteTec.Models
 {

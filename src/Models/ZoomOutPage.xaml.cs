@@ -1,6 +1,5 @@
 using ZalteTec;
 using ZalteTec.Common;
-using ZalteTec.Constants;
 using ZalteTec.Models;
 using ZalteTec.ViewModels;
 

@@ -131,8 +131,7 @@ namespace ZalteTec.Network
                                             setProgress = () =>
                                             {
                                                 // If the response gives no length, ContentLength is
-                                                // -1 and the result is negative, so the completion
-                                                // check above never passes.
+                                                // -1 and the result is negative.
                                                 task.ProgressValue = totalSize * 100.0 / webResponse.ContentLength;
                                             };
                                         }
@@ -140,15 +139,15 @@ namespace ZalteTec.Network
                                         length = input.Read(buffer, 0, buffer.Length);
                                     }
 
-                                    // Success is judged only by the final progress value, set on
-                                    // the dispatcher from a shared closure. A stream that ends
-                                    // early leaves it below 100, so the task is marked Failed and
-                                    // the buffered bytes are never stored. The value can only be
-                                    // exactly 100 if totalSize equals ContentLength.
-                                    if (task.ProgressValue != 100)
+                                    // Success is judged by the transfer itself: every byte the
+                                    // response announced was read (a response with no length,
+                                    // ContentLength -1, counts once its stream ends). A stream that
+                                    // ends early marks the task Failed and the buffered bytes are
+                                    // never stored.
+                                    if (webResponse.ContentLength >= 0 && totalSize != webResponse.ContentLength)
                                     {
                                         ChangeTaskStaus(task, DownloadStatus.Failed);
-                                        await ZalteTec.Common.LogService.Error("Download Failed", $"ERROR MSG：{"ProgressValue！=100，说明流被异常关闭"}, URL:{request.RequestUri.ToString()}, ProgressValue:{task.ProgressValue}, LocalPath:{task.FileName}");
+                                        await ZalteTec.Common.LogService.Error("Download Failed", $"ERROR MSG：{"读取的字节数不等于ContentLength，说明流被异常关闭"}, URL:{request.RequestUri.ToString()}, Read:{totalSize}, ContentLength:{webResponse.ContentLength}, LocalPath:{task.FileName}");
                                     }
                                     else
                                     {
@@ -166,12 +165,10 @@ namespace ZalteTec.Network
                                         {
                                             task.LocalPath = newPath;
                                             task.Status = DownloadStatus.Completed;
+                                            // Called after Completed is set, so the callback sees
+                                            // the finished task.
+                                            downloadTask.OnCompleted(task, null);
                                         });
-
-                                        // This is invoked on the response thread, not the
-                                        // dispatcher, so it may run before LocalPath and Completed
-                                        // are set on the task.
-                                        downloadTask.OnCompleted(task, null);
 
                                         await ZalteTec.Common.LogService.Log("Download Completed", $"URL:{request.RequestUri.ToString()}, LocalPath:{newPath}");
 

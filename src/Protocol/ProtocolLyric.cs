@@ -136,6 +136,8 @@ namespace ZalteTec.Protocol
                         parseLine(line.Trim(), ref listLyricLine);
                     }
                     sr.Dispose();
+                    // [offset:] is in ms; a positive offset shows the lyrics earlier.
+                    listLyricLine.ForEach(x => x.BeginTime -= mOffset);
                     // 按照时间进行排序
                     listLyricLine.Sort(mLineComparator);
                 }
@@ -341,7 +343,7 @@ namespace ZalteTec.Protocol
             {
                 return -1;
             }
-            return 1;
+            return line1.BeginTime > line2.BeginTime ? 1 : 0;
         }
     }
 }

@@ -1,4 +1,3 @@
-using ZalteTec.Common_Lib;
 using System;
 using Windows.System;
 using Windows.UI;
@@ -7,7 +6,6 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
 using ZalteTec.Common;
-using ZalteTec.Res;
 
 namespace ZalteTec.UserControls
 {

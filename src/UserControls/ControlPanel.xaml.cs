@@ -4,8 +4,6 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Documents;
 using Windows.UI.Xaml.Media;
-using ZalteTec.Core;
-using ZalteTec.Res;
 
 namespace ZalteTec.UserControls
 {

@@ -10,10 +10,11 @@ namespace ZalteTec.UserControls
 {
     public sealed partial class Login : UserControl
     {
-        FavoriteViewModel viewModel;
+        FavoriteViewModel viewModel = FavoriteViewModel.GetInstance();
         public Action<bool?> CloseHander;
         public Login()
         {
+            this.DataContext = viewModel;
             this.InitializeComponent();
         }
         private void Login_Loaded(object sender, RoutedEventArgs e)
@@ -57,6 +58,8 @@ namespace ZalteTec.UserControls
                 tbLoginMsg.Text = "用户名或密码不能为空";
                 return;
             }
+            viewModel.UserId = tbAcount.Text;
+            viewModel.Password = tbPassword.Password;
             // Progress and the pending message are set after Login is called; the completion
             // callback later hides the bar and overwrites the message.
             viewModel.Login();
@@ -92,6 +95,7 @@ namespace ZalteTec.UserControls
         /// </summary>
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
+            viewModel.loginHelper.CancelLogin();
             if (CloseHander != null)
                 CloseHander(false);
         }

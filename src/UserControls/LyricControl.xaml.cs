@@ -205,15 +205,12 @@ namespace ZalteTec.UserControls
         }
         private void PlayLyric(long currentTime)
         {
-            // Takes the first line starting at or after now; after the last line begins nothing
-            // matches and the highlight stays.
-            var line = LrcList.FirstOrDefault(x => x.BeginTime >= currentTime);
+            // Takes the line being sung: the last line whose BeginTime <= now. Before the first
+            // line begins nothing matches and nothing is highlighted.
+            var line = LrcList.LastOrDefault(x => x.BeginTime <= currentTime);
             if (line == null) return;
             int temp = LrcList.IndexOf(line);
 
-            // Steps back one line so the line already under way is highlighted, except at indexes
-            // 0 and 1.
-            if (temp > 1) temp--;
             if (temp == CurrentIndex) return;
 
             // Moving to an earlier line means a seek backwards, which needs a different scroll

@@ -12,6 +12,10 @@ namespace ZalteTec.UserControls
     public sealed partial class MusicProgressBar : UserControl, INotifyPropertyChanged, IDisposable
     {
         private DispatcherTimer ProgressTimer;
+        /// <summary>
+        /// True while the timer moves the slider, so that move does not seek the player.
+        /// </summary>
+        private bool IsTimerUpdate;
         private double _currentDuration;
         private bool CanPlay;
         private bool IsAutoStart;
@@ -97,6 +101,13 @@ namespace ZalteTec.UserControls
 
         private void MusicProgressBar_Loaded(object sender, RoutedEventArgs e)
         {
+            if (this.ProgressTimer == null)
+            {
+                this.ProgressTimer = new DispatcherTimer();
+                this.ProgressTimer.Interval = TimeSpan.FromSeconds(1);
+                this.ProgressTimer.Tick += new EventHandler<object>(this.ProgressTimer_Tick);
+            }
+
             if (this.Player != null && this.IsAutoStart)
             {
                 this.Resume();
@@ -207,10 +218,11 @@ namespace ZalteTec.UserControls
 
             base.Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.High, delegate
             {
+                // Percent of the track: 30 s into 120 s gives 25. Setting Value raises
+                // ValueChanged, which updates the position text but does not seek.
+                this.IsTimerUpdate = true;
                 try
                 {
-                    // Percent of the track: 30 s into 120 s gives 25. Setting Value raises
-                    // ValueChanged, which passes the position back to the player.
                     this.progressPlay.Value = position * 100 / this.CurrentDuration;
                 }
                 catch (ArgumentException)
@@ -218,6 +230,7 @@ namespace ZalteTec.UserControls
                     // An ArgumentException from the new value stops the timer and clears CanPlay.
                     this.Pause();
                 }
+                this.IsTimerUpdate = false;
             });
         }
 
@@ -230,10 +243,14 @@ namespace ZalteTec.UserControls
                     break;
                 case PlayEvent.Opened:
                     // Reset comes before reading the new duration so the previous track's values
-                    // are cleared first.
+                    // are cleared first; the duration goes through the dispatcher as well, so it
+                    // is set after Reset's queued clearing and not zeroed by it.
                     this.Reset();
-                    this.CurrentDuration = this.Player.GetDuration();
-                    this.tbDuration.Text = this.CurrentDuration.SecondToTimeString();
+                    base.Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.High, delegate
+                    {
+                        this.CurrentDuration = this.Player.GetDuration();
+                        this.tbDuration.Text = this.CurrentDuration.SecondToTimeString();
+                    });
                     break;
                 case PlayEvent.Play:
                     // The timer starts only if it exists, is not already running and CanPlay is
@@ -280,7 +297,8 @@ namespace ZalteTec.UserControls
 
             // Maps percent back to seconds: 25 on a 120 s track seeks to 30 s.
             double position = this.progressPlay.Value * this.CurrentDuration / 100;
-            this.Player.SetPosition(position);
+            if (!this.IsTimerUpdate)
+                this.Player.SetPosition(position);
             this.tbPosition.Text = position.SecondToTimeString();
         }
 

@@ -50,8 +50,8 @@ namespace ZalteTec.ViewModels
 
         public DownloadViewModel()
         {
-            this.DownloadTaskList = new System.Collections.ObjectModel.ObservableCollection<object>().ToObservableVector();
-            this.CahceTaskList = new System.Collections.ObjectModel.ObservableCollection<object>().ToObservableVector();
+            this.DownloadTaskList = new System.Collections.ObjectModel.ObservableCollection<object>().ToObservableVector<object>();
+            this.CahceTaskList = new System.Collections.ObjectModel.ObservableCollection<object>().ToObservableVector<object>();
 
             // Requests with a null or non-SongInfo payload, or for a song already in the list, are
             // dropped, so each song has at most one download task.
@@ -156,7 +156,20 @@ namespace ZalteTec.ViewModels
         {
             await SaveToXmlAsync();
 
+            task.StatusChanged -= TaskCompleted;
+            task.StatusChanged += TaskCompleted;
             DownloadManager.Download(task);
+        }
+
+        /// <summary>
+        /// A completed task is saved out of Download.xml at once, so it is not restored as stopped.
+        /// </summary>
+        private void TaskCompleted(object sender, EventArgs e)
+        {
+            if ((sender as DownloadTask).Status == DownloadStatus.Completed)
+            {
+                SaveToXmlAsync();
+            }
         }
 
         public void PauseDownload(DownloadTask task)
@@ -183,8 +196,8 @@ namespace ZalteTec.ViewModels
         }
 
         /// <summary>
-        /// The task is aborted first, then removed from whichever list holds it; a task not in
-        /// either list is only aborted.
+        /// The task is aborted first, then removed from whichever list holds it, and the lists are
+        /// saved; a task not in either list is only aborted.
         /// </summary>
         public void Delete(DownloadTask task)
         {
@@ -193,11 +206,13 @@ namespace ZalteTec.ViewModels
             if (DownloadTaskList.Contains(task))
             {
                 DownloadTaskList.Remove(task);
+                SaveToXmlAsync();
                 return;
             }
             if (CahceTaskList.Contains(task))
             {
                 CahceTaskList.Remove(task);
+                SaveToXmlAsync();
             }
         }
 

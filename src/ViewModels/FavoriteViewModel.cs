@@ -1,7 +1,6 @@
 using ZalteTec.Common;
 using ZalteTec.Models;
 using ZalteTec.Models.Message;
-using ZalteTec.Models.Record;
 using ZalteTec.Protocol;
 using ZalteTec.ViewModels.Controls;
 using System;

@@ -285,7 +285,7 @@ namespace ZalteTec.ViewModels
             // made.
             if (model.CurrentMvInfo != null)
             {
-                ResetSource();
+                ResetSource(model);
             }
             else
             {
@@ -297,7 +297,7 @@ namespace ZalteTec.ViewModels
                         VideoInfo info = new VideoInfo();
                         info.Load(x.Data.ToString());
                         model.CurrentMvInfo = info;
-                        ResetSource();
+                        ResetSource(model);
                         if (NeedToPlay)
                         {
                             Play();
@@ -427,11 +427,11 @@ namespace ZalteTec.ViewModels
             Player.SetVolume(value);
         }
 
-        private void ResetSource()
+        private void ResetSource(MvModel model)
         {
-            // Requires SelectMV and its CurrentMvInfo to be non-null. Callers call it only after
-            // the info is set.
-            Player.SetSource(SelectMV.CurrentMvInfo.url);
+            // Plays the model whose info was fetched, even if SelectMV has changed since. Callers
+            // call it only after model.CurrentMvInfo is set.
+            Player.SetSource(model.CurrentMvInfo.url);
             // A new source always starts from the beginning.
             Player.SetPosition(0);
         }

@@ -6,6 +6,7 @@ using ZalteTec.Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Windows.Storage;
 
 namespace ZalteTec.ViewModels
@@ -22,6 +23,10 @@ namespace ZalteTec.ViewModels
         /// folder names.
         /// </summary>
         private const string DEFAULT_LISTNAME = "默认列表";
+        /// <summary>
+        /// The read of PlayList.xml started by Load; an add waits until it has finished.
+        /// </summary>
+        private Task loading = Task.CompletedTask;
         #region 构造函数
         private PlayListViewModel()
         {
@@ -89,7 +94,7 @@ namespace ZalteTec.ViewModels
             {
                 return;
             }
-            LoadXml();
+            loading = LoadXml();
             IsLoaded = true;
         }
         #endregion
@@ -126,7 +131,7 @@ namespace ZalteTec.ViewModels
             }
             set
             {
-                if (CurrentList == _currentPlayList)
+                if (value == _currentPlayList)
                 {
                     return;
                 }
@@ -192,10 +197,10 @@ namespace ZalteTec.ViewModels
         }
         #region 文件读写
         /// <summary>
-        /// Because this is async void, Load returns and sets IsLoaded before the file is read.
-        /// SongDictionary may still be null briefly.
+        /// Load returns and sets IsLoaded before the file is read, so SongDictionary may still be
+        /// null briefly; AddToPlaylist waits for the returned task.
         /// </summary>
-        private async void LoadXml()
+        private async Task LoadXml()
         {
             StorageFolder folder = ApplicationData.Current.LocalFolder;
             FolderModelList list = await XmlHelper.LoadXmlAsync<FolderModelList>(folder, PLAYLIST_FILE);
@@ -312,17 +317,16 @@ namespace ZalteTec.ViewModels
             {
                 return;
             }
-            // Starts loading if it has not started yet. The read may still be running, hence the
-            // null check below.
+            // Starts loading if it has not started yet. While the saved list is still being read,
+            // the add waits for it, so the songs go into it and the save below cannot overwrite it.
             Load();
+            if (!loading.IsCompleted)
+            {
+                AddAfterLoad(sender, msg);
+                return;
+            }
             string insertFolder = "";
             bool hasChange = false;
-            // Covers the case where the asynchronous load has not finished yet.
-            if (SongDictionary == null)
-            {
-                SongDictionary = new FolderModelList();
-                SongDictionary.Add(DEFAULT_LISTNAME, new List<SongInfo>());
-            }
             foreach (SongInfo song in songMsg.songs)
             {
                 // Songs already stored are skipped. What is stored is a copy marked as a play list
@@ -367,6 +371,14 @@ namespace ZalteTec.ViewModels
                 SelectFolder = SongDictionary.GetByName(insertFolder);
             }
             SaveToXml();
+        }
+        /// <summary>
+        /// Runs the add again once the read of PlayList.xml has finished.
+        /// </summary>
+        private async void AddAfterLoad(object sender, object msg)
+        {
+            await loading;
+            AddToPlaylist(sender, msg);
         }
         /// <summary>
         /// 从分类中删除指定的歌曲
@@ -451,7 +463,7 @@ namespace ZalteTec.ViewModels
                 return;
             }
             SongDictionary.Remove(name);
-            OnPropertyChanged("FolderList");
+            OnPropertyChanged("SongDictionary");
             if (SongDictionary.Count > 0)
             {
                 // The selection moves to the first remaining folder.

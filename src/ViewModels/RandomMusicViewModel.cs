@@ -271,11 +271,16 @@ namespace ZalteTec.ViewModels
                 return;
             }
             ProtocolRandomMusic protocol = new ProtocolRandomMusic();
+            RandMusicType type = CurrentMusicType;
             protocol.DataHanlder = (x) =>
             {
-                // The callback reads CurrentMusicType when the reply arrives, so if the user
-                // switched category meanwhile, the songs go to the new one.
-                RandMusicTypeModels.LoadMusic(CurrentMusicType, x.Data.ToString());
+                // The songs go to the category that asked for them. If the user has switched
+                // category meanwhile, the list on screen and playback are left alone.
+                RandMusicTypeModels.LoadMusic(type, x.Data.ToString());
+                if (type != CurrentMusicType)
+                {
+                    return;
+                }
                 OnPropertyChanged("CurrentMusicList");
 
                 if (this.MusicListSourceChanged != null)
@@ -294,7 +299,7 @@ namespace ZalteTec.ViewModels
                 }
 
             };
-            protocol.GetSongs(CurrentMusicType);
+            protocol.GetSongs(type);
         }
 
         private Boolean GetTypesFromCache(OnlineType type)

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Serialization;
 using ZalteTec.Models;
-using ZalteTec.Common;
-using Windows.Storage;
 
 namespace ZalteTec.ViewModels
 {
-	public partial class SearchViewModel : BaseViewModel
+	public partial class SearchViewModel
 	{
 		public bool IsEmpty
 		{
@@ -27,29 +24,12 @@ namespace ZalteTec.ViewModels
 				return this.SongList.Count > 0 && !string.IsNullOrEmpty(this.Keyword); 
 			}
 		}
-		string keyWord;
-		public string Keyword 
-		{
-			get { return keyWord; }
-			set
-			{
-				if (keyWord != value)
-				{
-					keyWord = value;
-					NotifyPropertyChanged("Keyword");
-				}
-			}
-		}
-
-		List<SongInfo> songList=new List<SongInfo>();
+		/// <summary>
+		/// The search results, under the name the older view code used.
+		/// </summary>
 		public List<SongInfo> SongList 
 		{
-			get { return songList; }
-			set
-			{
-				songList = value;
-				NotifyPropertyChanged("SongList");
-			}
+			get { return SearchResults; }
 		}
 
 		public bool ShowShare { get { return false; } }

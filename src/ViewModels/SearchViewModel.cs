@@ -13,7 +13,7 @@ namespace ZalteTec.ViewModels
     /// Singleton view-model for keyword song search; handles bus requests only when the search list
     /// is the playing source.
     /// </summary>
-    public class SearchViewModel : ViewModelBase
+    public partial class SearchViewModel : ViewModelBase
     {
         private static SearchViewModel Instance;
         #region 属性

@@ -1,6 +1,5 @@
 using ZalteTec.Common;
 using ZalteTec.Models;
-using ZalteTec.Pages;
 using ZalteTec.Player;
 using ZalteTec.Protocol;
 using ZalteTec.UserControls;
@@ -146,7 +145,7 @@ namespace ZalteTec.ViewModels
         /// </summary>
         private string GetWebSongLyricFileName(SongInfo song)
         {
-            return string.Format("lyric_{0}.dat", song.strMID);
+            return string.Format("lyric_{0}.dat", song.gl);
         }
         /// <summary>
         /// 获取歌词文件路径(网络歌曲)

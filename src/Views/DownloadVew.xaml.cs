@@ -23,7 +23,16 @@ namespace ZalteTec.Views
         int PanelCount;
         List<Panel> TabControls;
         List<Controls.LeftTabHeaderButton> TabHeaders;
-        DownloadViewModel viewModel;
+        DownloadViewModel viewModel = new DownloadViewModel();
+
+        public DownloadVew()
+        {
+            // Made with the view, which MainView places in the Download tab, so the DownloadSong
+            // and CacheSong listeners exist from start.
+            this.DataContext = viewModel;
+            this.InitializeComponent();
+            this.Loaded += DownloadVew_Loaded;
+        }
 
         private void DownloadVew_Loaded(object sender, RoutedEventArgs e)
         {
@@ -43,6 +52,12 @@ namespace ZalteTec.Views
         public void LoadData()
         {
             viewModel.Load();
+        }
+
+        private void RegisterEvent()
+        {
+            btnCache.Click += TabTtem_Click;
+            btnDownload.Click += TabTtem_Click;
         }
 
         private void TabTtem_Click(object sender, RoutedEventArgs e)

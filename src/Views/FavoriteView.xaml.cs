@@ -3,26 +3,19 @@ using Windows.Storage;
 using Windows.UI.Core;
 using Windows.UI.Popups;
 using Windows.UI.ViewManagement;
-using ZalteTec.Controls.Popup;
 using ZalteTec.ViewModels;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Controls.Primitives;
 using Windows.UI.Xaml.Input;
-using WpDebug.Common;
 using Windows.UI.Xaml.Navigation;
 using ZalteTec.Controls;
-using WpDebug;
-using WpDebug.Download;
-using WpDebug.Utils;
-using ZalteTec.Common.BaseClasses;
 using ZalteTec.Controls.MessageBox;
 using Windows.UI.Xaml.Media.Imaging;
 
 
 using ZalteTec.Models;
 using System.Collections.Generic;
-using ZalteTec.Datas;
 
 using ZalteTec.Common.DragDrop;
 
@@ -31,13 +24,13 @@ namespace ZalteTec.Views
     public sealed partial class FavoriteView : UserControl
     {
         /// <summary>
-        /// Never assigned in this file; every handler below dereferences it, so it must be set
-        /// before Loaded fires or before any button is used.
+        /// The shared FavoriteViewModel, also the view's DataContext.
         /// </summary>
-        private FavoriteViewModel viewModel;
+        private FavoriteViewModel viewModel = FavoriteViewModel.GetInstance();
 
         public FavoriteView()
         {
+            this.DataContext = viewModel;
             this.InitializeComponent();
         }
 
@@ -84,6 +77,7 @@ namespace ZalteTec.Views
         {
             var folder = FavoriteFolderList.SelectedItem as FavoriteFolder;
             if (folder == null) return;
+            viewModel.SelectFolder = folder;
             viewModel.GetMusicInFolder();
         }
 
@@ -100,6 +94,8 @@ namespace ZalteTec.Views
                 tbLoginMsg.Text = "用户名或密码不能为空";
                 return;
             }
+            viewModel.UserId = tbAcount.Text;
+            viewModel.Password = tbPassword.Password;
             viewModel.Login();
             progressBar.Visibility = Visibility.Visible;
             tbLoginMsg.Text = "登录中...";
@@ -115,6 +111,7 @@ namespace ZalteTec.Views
 
         private void CancelLogin_Click(object sender, RoutedEventArgs e)
         {
+            viewModel.loginHelper.CancelLogin();
             gridLogin.Visibility = Visibility.Visible;
             gridCaptcha.Visibility = Visibility.Collapsed;
             progressBar.Visibility = Visibility.Collapsed;
@@ -192,6 +189,7 @@ namespace ZalteTec.Views
         /// </summary>
         public void Logout()
         {
+            viewModel.loginHelper.Logout();
             this.FolderGrid.Visibility = Visibility.Collapsed;
             this.FavoriteMusicListGrid.Visibility = Visibility.Collapsed;
             gridLogin.Visibility = Visibility.Visible;

@@ -1,5 +1,4 @@
 using ZalteTec.Common;
-using ZalteTec.Files;
 using ZalteTec.Common.DragDrop;
 using ZalteTec.Controls;
 using ZalteTec.Models;
@@ -27,7 +26,14 @@ namespace ZalteTec.Views
 {
     public sealed partial class LocalMusicView : UserControl
     {
-        LocalMusicViewModel viewModel;
+        LocalMusicViewModel viewModel = LocalMusicViewModel.GetInstance();
+
+        public LocalMusicView()
+        {
+            this.DataContext = viewModel;
+            // The XAML root hooks Loaded.
+            this.InitializeComponent();
+        }
 
         #region TabControl和TabButton
         //当前选中的TabItem的index
@@ -53,6 +59,17 @@ namespace ZalteTec.Views
             PanelCount = TabControls.Count;
             CurrentIndex = 0;
             RegisterEvent();
+            // Files picked before the view loaded have already set the view type; the tabs follow
+            // it.
+            Resume();
+        }
+
+        private void RegisterEvent()
+        {
+            btnAll.Click += TabItem_Click;
+            btnArtist.Click += TabItem_Click;
+            btnAlbumn.Click += TabItem_Click;
+            btnFile.Click += TabItem_Click;
         }
 
         public async Task LoadData()
@@ -420,7 +437,9 @@ namespace ZalteTec.Views
             if (OpenSuccess.Value)
             {
                 // A successful open switches to the file tab and shows the list in place of the
-                // open-file panel.
+                // open-file panel. Before Loaded the tab click does nothing, so the view type is
+                // set here too, for next and previous to go through the picked files.
+                viewModel.ViewType = "File";
                 TabItem_Click(btnFile, null);
                 openBtnPanel.Visibility = Visibility.Collapsed;
                 filePlaylist.Visibility = Visibility.Visible;

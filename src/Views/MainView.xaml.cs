@@ -18,9 +18,6 @@ using Windows.Foundation.Metadata;
 using ZalteTec.Controls;
 using ZalteTec.UserControls;
 using ZalteTec.Controls.MessageBox;
-using InfoFactory;
-using ZalteTec.Web;
-using ZalteTec.Group;
 using Windows.UI.Xaml.Media.Animation;
 using ZalteTec.Common.DragDrop;
 using Windows.UI.Core;
@@ -33,10 +30,12 @@ namespace ZalteTec.Views
         public MainView()
         {
             this.InitializeComponent();
+            // The app bars and the snapped view take this DataContext as their view model.
+            this.DataContext = mainViewModel;
             this.Loaded += MainView_Loaded;
         }
 
-        private MainViewModel mainViewModel;
+        private MainViewModel mainViewModel = MainViewModel.GetInstance();
 
         private SearchPane searchPane;
 
@@ -55,13 +54,12 @@ namespace ZalteTec.Views
 
             appBarFrame.Navigate(typeof(AppBar.GlobalAppBar), this);
 
-            // Resume runs before CurrentTabID and CurrentView are set, and CurrentView is then set
-            // back to RandomMusic, so a tab restored from suspension does not decide CurrentView.
+            // CurrentView follows the tab showing after Resume: the restored one, or the first.
             Resume();
             mainViewModel.CurrentTabID = tabControl.CurrentTabID;
-            mainViewModel.CurrentView = TabConstant.RandomMusic;
-            // SetPlayFiles checks IsInit, so it has to be set before the pending _playFile is
-            // handled below.
+            mainViewModel.CurrentView = tabControl.CurrentTabID;
+            // SetPlayFiles checks IsInit, so it has to be set before the pending file's tab is
+            // shown below.
             IsInit = true;
 
             // Text can arrive through SetKeyword before the page has loaded; the search runs here
@@ -72,7 +70,7 @@ namespace ZalteTec.Views
             }
             if (_playFile != null)
             {
-                SetPlayFile(_playFile);
+                tabControl.SetCurrent(TabConstant.LocalMusic);
             }
         }
 
@@ -331,6 +329,7 @@ namespace ZalteTec.Views
                     break;
                 case TabConstant.MV:
                     mainViewModel.CurrentView = TabConstant.MV;
+                    mvView.LoadData();
                     break;
                 case TabConstant.Search:
                     mainViewModel.CurrentView = TabConstant.Search;
@@ -447,11 +446,7 @@ namespace ZalteTec.Views
 
         private void searchPane_QuerySubmitted(SearchPane sender, SearchPaneQuerySubmittedEventArgs args)
         {
-            bool success = SetKeyword(args.QueryText);
-            if (success)
-            {
-                btnSearch_Click(null, null);
-            }
+            SetKeyword(args.QueryText);
         }
 
         private void Logo_Tapped(object sender, TappedRoutedEventArgs e)
@@ -538,6 +533,11 @@ namespace ZalteTec.Views
                 return false;
             }
             tbSearch.Text = keyword;
+            // Before Loaded the search waits for MainView_Loaded; afterwards it runs at once.
+            if (IsInit)
+            {
+                btnSearch_Click(null, null);
+            }
             return true;
         }
 
@@ -564,13 +564,14 @@ namespace ZalteTec.Views
 
         private bool IsInit;
         /// <summary>
-        /// 在xaml未初始化之前保存要播放的文件，并在init是触发播放事件
+        /// 在xaml未初始化之前保存要播放的文件，并在init时显示本地音乐页
         /// </summary>
         public StorageFile _playFile;
         /// <summary>
-        /// files must not be empty, because files[0] is read before the page is ready. Before
-        /// Loaded, only the first file is kept (null if it is not a StorageFile) and is played from
-        /// MainView_Loaded. After Loaded, the files are only picked and the local tab is shown.
+        /// files must not be empty, because files[0] is read before the page is ready. PickFiles
+        /// lists the files and plays the first. Before Loaded, the first file is only kept (null if
+        /// it is not a StorageFile) so MainView_Loaded shows the local tab; after Loaded the local
+        /// tab is shown at once.
         /// </summary>
         public void SetPlayFiles(IReadOnlyList<IStorageItem> files)
         {
@@ -587,13 +588,6 @@ namespace ZalteTec.Views
             }
 
         }
-        public void SetPlayFile(Windows.Storage.StorageFile file)
-        {
-            // The file is played before the tab switch, so the local view receives it first.
-            localMusicView.PlayFile(file);
-            tabControl.SetCurrent(TabConstant.LocalMusic);
-        }
-
         public void Dispose()
         {
             durationSlider.Dispose();

@@ -28,6 +28,19 @@ namespace ZalteTec.Views
         #endregion
 
         #region 初始化和页面加载
+        public MvView()
+        {
+            this.InitializeComponent();
+            viewModel = MvViewModel.GetInstance();
+            this.DataContext = viewModel;
+            collapseTimer = new DispatcherTimer();
+            collapseTimer.Interval = TimeSpan.FromSeconds(1);
+            collapseTimer.Tick += collapseTimer_Tick;
+            RegisterEvent();
+            initPlayer();
+            durationSlider.Resume();
+        }
+
         private void RegisterEvent()
         {
             ctrlPanel.PlayEvent += PlayButton_Click;
@@ -195,6 +208,7 @@ namespace ZalteTec.Views
 
         private void MVItem_Tapped(object sender, TappedRoutedEventArgs e)
         {
+            viewModel.SelectMV = (sender as FrameworkElement).DataContext as MvModel;
             this.previewGrid.Visibility = Visibility.Collapsed;
             this.playMvGrid.Visibility = Visibility.Visible;
 

@@ -22,9 +22,16 @@ namespace ZalteTec.Views
     public sealed partial class PlayListView : UserControl
     {
         /// <summary>
-        /// Not assigned in this file; every handler below assumes it is set before use.
+        /// Every handler below assumes it is set before use.
         /// </summary>
-        PlayListViewModel viewModel;
+        PlayListViewModel viewModel = PlayListViewModel.GetInstance();
+
+        public PlayListView()
+        {
+            this.DataContext = viewModel;
+            this.InitializeComponent();
+            this.Loaded += PlayListView_Loaded;
+        }
 
         public void LoadData()
         {

@@ -18,6 +18,13 @@ namespace ZalteTec.Views
     {
         PlayViewModel viewModel;
 
+        public PlayView()
+        {
+            this.InitializeComponent();
+            viewModel = PlayViewModel.GetInstance();
+            this.DataContext = viewModel;
+        }
+
         private void PlayView_Loaded(object sender, RoutedEventArgs e)
         {
             var player = PlayerManager.GetMusicPlayer();

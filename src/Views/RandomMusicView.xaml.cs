@@ -16,14 +16,20 @@ namespace ZalteTec.Views
     public sealed partial class RandomMusicView : UserControl
     {
         /// <summary>
-        /// Set outside this part of the class; every handler below dereferences it, so it must be
-        /// assigned before Loaded fires.
+        /// Every handler below dereferences it.
         /// </summary>
-        RandomMusicViewModel viewModel;
+        RandomMusicViewModel viewModel = RandomMusicViewModel.GetInstance();
         /// <summary>
         /// Stays null until the control has loaded; Resume checks for that and returns early.
         /// </summary>
         List<LeftTabHeaderButton> TabHeaders;
+
+        public RandomMusicView()
+        {
+            this.DataContext = viewModel;
+            // The XAML root hooks Loaded.
+            this.InitializeComponent();
+        }
 
         private void RandomMusicView_Loaded(object sender, RoutedEventArgs e)
         {
@@ -31,6 +37,14 @@ namespace ZalteTec.Views
             RegisterEvent();
             viewModel.Load();
         }        
+
+        private void RegisterEvent()
+        {
+            btnDianTai.Click += TabItem_Click;
+            btnPaihang.Click += TabItem_Click;
+            btnZhuanTi.Click += TabItem_Click;
+            viewModel.MusicListSourceChanged += viewModel_MusicListSourceChanged;
+        }
 
         void viewModel_MusicListSourceChanged(object sender, EventArgs e)
         {

@@ -26,6 +26,11 @@ namespace ZalteTec.Views
 			this.DataContext = viewModel;
 			
             this.InitializeComponent();
+            viewModel.PropertyChanged += (o, e) =>
+            {
+                tbMsg.Visibility = viewModel.IsShowMsg ? Visibility.Visible : Visibility.Collapsed;
+                progressBar.Visibility = viewModel.IsSearchCompleted ? Visibility.Collapsed : Visibility.Visible;
+            };
         }
 
 		private void btnSearch_Click(object sender, RoutedEventArgs e)
@@ -33,6 +38,7 @@ namespace ZalteTec.Views
 			// Empty or whitespace-only text starts no search.
 			if (string.IsNullOrWhiteSpace(tbSearch.Text))
 				return;
+			viewModel.Keyword = tbSearch.Text;
 			viewModel.Search();
 		}
 
@@ -74,7 +80,7 @@ namespace ZalteTec.Views
 
 			// The menu is placed over the button's rectangle, and the await ends when it is
 			// dismissed.
-			await menu.ShowForSelectionAsync(btn.GetElementRect());
+			await menu.ShowForSelectionAsync(UIHelper.GetElementRect(btn));
 		}
 
 		private void searchList_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e)

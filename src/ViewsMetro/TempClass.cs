@@ -7,7 +7,6 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 using ZalteTec.Models;
 using ZalteTec.Common;
-using ZalteTec.Constants;
 
 using ZalteTec.ViewModels;
 

@@ -3,6 +3,16 @@ using System;
 namespace ZalteTec.Models.Enum
 {
     /// <summary>
+    /// Play state of a song or MV in a list; Normal is the state of one that is not playing.
+    /// </summary>
+    public enum PlayStatus
+    {
+        Normal,
+        Playing,
+        Pause,
+    }
+
+    /// <summary>
     /// String keys that name the views; None is the empty key.
     /// </summary>
     public class ViewType

@@ -84,6 +84,23 @@ namespace ZalteTec.ViewModels.Controls
         }
 
         /// <summary>
+        /// Ignores the captcha requests of the attempt under way.
+        /// </summary>
+        public void CancelLogin()
+        {
+            ManualCancelLogin = true;
+        }
+
+        /// <summary>
+        /// Forgets the account; the session stays.
+        /// </summary>
+        public void Logout()
+        {
+            ZalteTecClientInfo.ClearAccountInfo();
+            Logined = false;
+        }
+
+        /// <summary>
         /// Any finished attempt, success or failure, clears the captcha data and ends the logining
         /// state before LoginCompleted is raised.
         /// </summary>

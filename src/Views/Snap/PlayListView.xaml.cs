@@ -22,10 +22,11 @@ namespace ZalteTec.Views.Snap
         /// Loaded and the other handlers call this without a null check, so it must be assigned
         /// before the control loads.
         /// </summary>
-        PlayListViewModel viewModel;
+        PlayListViewModel viewModel = PlayListViewModel.GetInstance();
 
         public PlayListView()
         {
+            this.DataContext = viewModel;
             this.InitializeComponent();
             this.Loaded += PlayListView_Loaded;
         }

@@ -24,12 +24,13 @@ namespace ZalteTec.Views.Snap
     public sealed partial class PlayView : UserControl
     {
         /// <summary>
-        /// Lyric control state is held in lrcCtrl; this field is not used by the methods shown.
+        /// The data context: lrcCtrl's LrcSource binds to its MusicLyricSource.
         /// </summary>
-        PlayViewModel viewModel;
+        PlayViewModel viewModel = PlayViewModel.GetInstance();
 
         public PlayView()
         {
+            this.DataContext = viewModel;
             this.InitializeComponent();
             this.Loaded += PlayView_Loaded;
         }

@@ -19,10 +19,11 @@ namespace ZalteTec.Views.Snap
 {
     public sealed partial class RandomMusicView : UserControl
     {
-        RandomMusicViewModel viewModel;
+        RandomMusicViewModel viewModel = RandomMusicViewModel.GetInstance();
 
         public RandomMusicView()
         {
+            this.DataContext = viewModel;
             this.InitializeComponent();
 
             this.Loaded += RandomMusicView_Loaded;
@@ -42,16 +43,20 @@ namespace ZalteTec.Views.Snap
         #region Grid_PointerPressed
 
         /// <summary>
-        /// Dragging takes the view model's current multi-selection, not the item under the pointer.
+        /// Dragging takes the view model's selected song, not the item under the pointer.
         /// </summary>
         async private void Grid_PointerPressed(object sender, PointerRoutedEventArgs e)
         {
             DragParam param = new DragParam
            {
-               dataPackage = viewModel.SelectSongList
+               AssociatedObject = sender as FrameworkElement,
+               AllowDropTemplate = UIHelper.GetResource("AllowDropTemplate") as DataTemplate,
+               DataContext = viewModel.SelectSong,
+               DragData = viewModel.SelectSong,
+               DragName = DragKeys.DragSong
            };
 
-            await DragDropHelper.StartDragAsync(sender, e, param);
+            await new DragDropBehavior().DoDrag(param, e);
         }
 
         #endregion
@@ -144,7 +149,7 @@ namespace ZalteTec.Views.Snap
                     cbMusicType.SelectedIndex = 1;
                     break;
                 case OnlineType.ZhuanTi:
-                    cbMusicType.SelectedIndex = 1;
+                    cbMusicType.SelectedIndex = 2;
                     break;
                 default:
                     break;

@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using Xunit;
+using ZalteTec.Common;
+using ZalteTec.Models;
+using ZalteTec.Protocol;
+using ZalteTec.ViewModels.Controls;
+
+namespace ZalteTec.Tests
+{
+    [Collection("server")]
+    public class SessionAndLoginTests
+    {
+        /// <summary>
+        /// ProtocolSession.GetSession reads the saved user id from Windows' local settings first,
+        /// which is not here; this sends what it sends after that and keeps its Parse.
+        /// </summary>
+        class SessionRequest : ProtocolSession
+        {
+            public string Reply;
+
+            public void Send()
+            {
+                Send(ZalteTecServerInfo.IPHONEMUSIC_CGI_GETSESSION, string.Format(Helper.Protocol.GetSessionStr(), "UnknownUserId", ZalteTecClientInfo.protocolVer, 10000));
+            }
+
+            protected override void Parse(string strContent)
+            {
+                Reply = strContent;
+                // Sets uid and sid, then saves the uid in Windows' local settings, which throws
+                // here.
+                base.Parse(strContent);
+            }
+        }
+
+        public static void OpenSession()
+        {
+            ZalteTecClientInfo.sid = null;
+            var session = new SessionRequest();
+            session.Send();
+            ServerFixture.WaitFor(() => ZalteTecClientInfo.sid != null);
+        }
+
+        [Fact]
+        public void TheSessionGivesUidAndSidAndTheForbiddenSwitch()
+        {
+            ZalteTecClientInfo.sid = null;
+            var session = new SessionRequest();
+            session.Send();
+            ServerFixture.WaitFor(() => session.Reply != null && ZalteTecClientInfo.sid != null);
+
+            Assert.False(string.IsNullOrEmpty(ZalteTecClientInfo.uid));
+            Assert.Equal("0", XElement.Parse(session.Reply).Element("body").Element("session").Element("forbidden").Value);
+        }
+
+        static bool? Login(string uin, string password)
+        {
+            bool? result = null;
+            var login = LoginViewModel.GetInstance();
+            EventHandler done = (o, e) => result = (bool)o;
+            login.LoginCompleted += done;
+            login.Login(uin, MD5Core.GetHashString(password));
+            ServerFixture.WaitFor(() => result != null);
+            login.LoginCompleted -= done;
+            return result;
+        }
+
+        [Fact]
+        public void LoginSucceedsWithTheRightPasswordAndFailsWithAWrongOne()
+        {
+            OpenSession();
+
+            Assert.False(Login("10001", "wrong"));
+            Assert.True(string.IsNullOrEmpty(ZalteTecClientInfo.auth));
+
+            Assert.True(Login("10001", "secret1"));
+            Assert.Equal("10001", ZalteTecClientInfo.uin);
+            Assert.Equal("Listener", ZalteTecClientInfo.name);
+            Assert.True(LoginViewModel.GetInstance().Logined);
+        }
+
+        [Fact]
+        public void ACaptchaLoginSendsTheTypedCode()
+        {
+            OpenSession();
+            var login = LoginViewModel.GetInstance();
+            bool asked = false;
+            EventHandler ask = (o, e) => asked = true;
+            login.LoginNeedCaptcha += ask;
+            login.Login("10002", MD5Core.GetHashString("secret2"));
+            ServerFixture.WaitFor(() => asked);
+            login.LoginNeedCaptcha -= ask;
+            Assert.NotEmpty(Convert.FromBase64String(login.CaptchaEncode));
+
+            bool? result = null;
+            EventHandler done = (o, e) => result = (bool)o;
+            login.LoginCompleted += done;
+            login.LoginWithCaptcha("10002", MD5Core.GetHashString("secret2"), "7K3Q");
+            ServerFixture.WaitFor(() => result != null);
+            login.LoginCompleted -= done;
+            Assert.True(result);
+            Assert.Equal("10002", ZalteTecClientInfo.uin);
+        }
+
+        [Fact]
+        public void FavouriteFoldersOfTheLoggedInAccountThenTheSongsOfOne()
+        {
+            OpenSession();
+            Assert.True(Login("10001", "secret1"));
+
+            // As FavoriteViewModel joins them after a login.
+            var folders = new FavoriteFolderModels();
+            bool loaded = false;
+            folders.LoadFoldersCompleted = (o, e) => loaded = true;
+            new ProtocolGetFavFolder(folders.OnGetFavFolderComplete).GetFolder();
+            ServerFixture.WaitFor(() => loaded);
+            Assert.Equal(new[] { "Favourites", "Road Trip" }, folders.Select(x => x.name));
+
+            bool songs = false;
+            folders.LoadMusicCompleted = (o, e) => songs = true;
+            folders.GetMusic(folders[1]);
+            ServerFixture.WaitFor(() => songs);
+            // Only the folder's online songs are kept.
+            Assert.Equal(2, folders[1].musicModels.Count);
+        }
+    }
+}
