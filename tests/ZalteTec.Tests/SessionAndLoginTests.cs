@@ -67,7 +67,7 @@ namespace ZalteTec.Tests
         }
 
         [Fact]
-        public void LoginSucceedsWithTheRightPasswordAndFailsWithAWrongOne()
+        public void LoginSucceedsWithTheRightPasswordFailsWithAWrongOneAndLogoutForgetsIt()
         {
             OpenSession();
 
@@ -78,6 +78,12 @@ namespace ZalteTec.Tests
             Assert.Equal("10001", ZalteTecClientInfo.uin);
             Assert.Equal("Listener", ZalteTecClientInfo.name);
             Assert.True(LoginViewModel.GetInstance().Logined);
+
+            // Logging out forgets the account and keeps the session.
+            LoginViewModel.GetInstance().Logout();
+            Assert.True(string.IsNullOrEmpty(ZalteTecClientInfo.uin) && string.IsNullOrEmpty(ZalteTecClientInfo.auth));
+            Assert.False(LoginViewModel.GetInstance().Logined);
+            Assert.False(string.IsNullOrEmpty(ZalteTecClientInfo.sid));
         }
 
         [Fact]
