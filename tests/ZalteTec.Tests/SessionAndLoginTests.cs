@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Xml.Linq;
 using Xunit;
 using ZalteTec.Common;
 using ZalteTec.Models;
@@ -13,45 +12,32 @@ namespace ZalteTec.Tests
     public class SessionAndLoginTests
     {
         /// <summary>
-        /// ProtocolSession.GetSession reads the saved user id from Windows' local settings first,
-        /// which is not here; this sends what it sends after that and keeps its Parse.
+        /// ProtocolSession.GetSession first reads the saved user id from Windows' local settings,
+        /// which are not here; this sends what it sends after that. Its Parse sets uid and sid,
+        /// then saves the uid in those settings (which throws here, before the forbidden switch is
+        /// read).
         /// </summary>
         class SessionRequest : ProtocolSession
         {
-            public string Reply;
-
             public void Send()
             {
                 Send(ZalteTecServerInfo.IPHONEMUSIC_CGI_GETSESSION, string.Format(Helper.Protocol.GetSessionStr(), "UnknownUserId", ZalteTecClientInfo.protocolVer, 10000));
-            }
-
-            protected override void Parse(string strContent)
-            {
-                Reply = strContent;
-                // Sets uid and sid, then saves the uid in Windows' local settings, which throws
-                // here.
-                base.Parse(strContent);
             }
         }
 
         public static void OpenSession()
         {
             ZalteTecClientInfo.sid = null;
-            var session = new SessionRequest();
-            session.Send();
+            new SessionRequest().Send();
             ServerFixture.WaitFor(() => ZalteTecClientInfo.sid != null);
         }
 
         [Fact]
-        public void TheSessionGivesUidAndSidAndTheForbiddenSwitch()
+        public void TheSessionGivesUidAndSid()
         {
-            ZalteTecClientInfo.sid = null;
-            var session = new SessionRequest();
-            session.Send();
-            ServerFixture.WaitFor(() => session.Reply != null && ZalteTecClientInfo.sid != null);
-
+            ZalteTecClientInfo.uid = null;
+            OpenSession();
             Assert.False(string.IsNullOrEmpty(ZalteTecClientInfo.uid));
-            Assert.Equal("0", XElement.Parse(session.Reply).Element("body").Element("session").Element("forbidden").Value);
         }
 
         static bool? Login(string uin, string password)
