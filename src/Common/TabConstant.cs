@@ -1,17 +1,19 @@
+using ZalteTec.Models.Enum;
+
 namespace ZalteTec.Common
 {
     /// <summary>
-    /// Ids of the main tabs, the TabID of each TabContent.
+    /// Ids of the main tabs, the TabID of each TabContent: the view names of ViewType.
     /// </summary>
     public static class TabConstant
     {
-        public const string RandomMusic = "RandomMusic";
-        public const string MyPlayList = "MyPlayList";
-        public const string LocalMusic = "LocalMusic";
-        public const string MyFavorite = "MyFavorite";
-        public const string PlayView = "PlayView";
-        public const string Download = "Download";
-        public const string MV = "MV";
-        public const string Search = "Search";
+        public const string RandomMusic = ViewType.RandomMusic;
+        public const string MyPlayList = ViewType.PlayList;
+        public const string LocalMusic = ViewType.LocalMusic;
+        public const string MyFavorite = ViewType.FavoriteMusic;
+        public const string PlayView = ViewType.PlayView;
+        public const string Download = ViewType.Download;
+        public const string MV = ViewType.MV;
+        public const string Search = ViewType.Search;
     }
 }
