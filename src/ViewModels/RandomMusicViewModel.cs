@@ -271,21 +271,25 @@ namespace ZalteTec.ViewModels
                 return;
             }
             ProtocolRandomMusic protocol = new ProtocolRandomMusic();
-            RandMusicType type = CurrentMusicType;
+            // An end-of-list refill is for the playing category, whatever is on screen.
+            RandMusicType type = isAutoPlay ? CurrentPlayMusicType : CurrentMusicType;
             protocol.DataHanlder = (x) =>
             {
                 // The songs go to the category that asked for them. If the user has switched
-                // category meanwhile, the list on screen and playback are left alone.
+                // category meanwhile, the list on screen is left alone, and so is playback unless
+                // this is an end-of-list refill.
                 RandMusicTypeModels.LoadMusic(type, x.Data.ToString());
-                if (type != CurrentMusicType)
+                if (type == CurrentMusicType)
+                {
+                    OnPropertyChanged("CurrentMusicList");
+                    if (this.MusicListSourceChanged != null)
+                    {
+                        this.MusicListSourceChanged(null, null);
+                    }
+                }
+                else if (!isAutoPlay)
                 {
                     return;
-                }
-                OnPropertyChanged("CurrentMusicList");
-
-                if (this.MusicListSourceChanged != null)
-                {
-                    this.MusicListSourceChanged(null, null);
                 }
 
                 // A refill of the playing category, or an end-of-list refill, starts again from
@@ -386,7 +390,9 @@ namespace ZalteTec.ViewModels
             if (SelectSong == null) return;
 
             //置空之前正在播放的类目的播放标记
-            if (this.CurrentMusicType != this.CurrentPlayMusicType)
+            // Only a song of the list on screen moves playback to that category; next, previous
+            // and refills play on in the playing one.
+            if (this.CurrentMusicType != this.CurrentPlayMusicType && this.CurrentMusicList != null && this.CurrentMusicList.Contains(SelectSong))
             {
                 if (this.CurrentPlayMusicType != null)
                     this.CurrentPlayMusicType.IsPlaying = false;

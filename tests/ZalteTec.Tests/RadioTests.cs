@@ -65,5 +65,29 @@ namespace ZalteTec.Tests
             Assert.NotSame(batch, radio.CurrentMusicList);
             Assert.Same(radio.CurrentMusicList[0], radio.SelectSong);
         }
+    
+
+        [Fact]
+        public void TheEndOfTheBatchRefillsThePlayingCategoryWhileAnotherIsOnScreen()
+        {
+            var radio = Show(OnlineType.DianTai, "Easy Radio", 3);
+            var easy = radio.CurrentMusicType;
+            var night = radio.RandMusicTypes[1];
+            var batch = easy.randMusicModels;
+            radio.SelectSong = batch[2];
+            radio.Play();
+            radio.CurrentMusicType = night;
+            ServerFixture.WaitFor(() => radio.CurrentMusicList != null && radio.CurrentMusicList.Count == 2);
+
+            SelectSongMsg played = null;
+            Messenger.AddListener(this, "PlaySongMsg", (o, msg) => played = msg as SelectSongMsg);
+            Messenger.Send(this, "PlayNextMsg", new PlayNextMsg { CurrentPlayType = SongType.Online, CurrentStatus = PlayStatus.Playing });
+            ServerFixture.WaitFor(() => played != null);
+
+            Assert.NotSame(batch, easy.randMusicModels);
+            Assert.Same(easy.randMusicModels[0], played.selectSong);
+            Assert.Same(easy.randMusicModels, played.CurrentList);
+            Assert.Same(night, radio.CurrentMusicType);
+        }
     }
 }
