@@ -216,6 +216,14 @@ namespace ZalteTec.Views
 
         }
 
+        /// <summary>
+        /// Shared by the area, genre and year lists; the tapped type's MVs are listed from page 1.
+        /// </summary>
+        private void MvType_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            viewModel.SelectType = e.ClickedItem as MvType;
+        }
+
         private void BackButton_Click(object sender, RoutedEventArgs e)
         {
             playMvGrid.Visibility = Visibility.Collapsed;
