@@ -222,16 +222,12 @@ namespace MusicService
                 ret = 1;
                 message = "Wrong account or password";
             }
-            else if (captcha != null && !withCode)
+            else if (captcha != null && (!withCode || Field(request, "skey") != skey || !string.Equals(Un64(Field(request, "code")), captcha, StringComparison.OrdinalIgnoreCase)))
             {
+                // A missing or wrong code gets the challenge again.
                 ret = 101;
                 message = "Enter the code in the picture";
                 meta.Add(new XElement("skey", skey), new XElement("img", (string)account.Attribute("captchaimg")));
-            }
-            else if (captcha != null && (Field(request, "skey") != skey || !string.Equals(Un64(Field(request, "code")), captcha, StringComparison.OrdinalIgnoreCase)))
-            {
-                ret = 2;
-                message = "Wrong code";
             }
             else
             {

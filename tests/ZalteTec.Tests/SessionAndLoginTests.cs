@@ -73,7 +73,7 @@ namespace ZalteTec.Tests
         }
 
         [Fact]
-        public void ACaptchaLoginSendsTheTypedCode()
+        public void ACaptchaLoginAsksAgainAfterAWrongCodeAndSendsTheTypedCode()
         {
             OpenSession();
             var login = LoginViewModel.GetInstance();
@@ -82,8 +82,13 @@ namespace ZalteTec.Tests
             login.LoginNeedCaptcha += ask;
             login.Login("10002", MD5Core.GetHashString("secret2"));
             ServerFixture.WaitFor(() => asked);
-            login.LoginNeedCaptcha -= ask;
             Assert.NotEmpty(Convert.FromBase64String(login.CaptchaEncode));
+
+            // A wrong code brings the challenge back.
+            asked = false;
+            login.LoginWithCaptcha("10002", MD5Core.GetHashString("secret2"), "0000");
+            ServerFixture.WaitFor(() => asked);
+            login.LoginNeedCaptcha -= ask;
 
             bool? result = null;
             EventHandler done = (o, e) => result = (bool)o;
