@@ -175,17 +175,21 @@ namespace ZalteTec.ViewModels
         public void PauseDownload(DownloadTask task)
         {
             task.IsAbort = true;
+            // A queued task leaves the queue at once; a running one stops when its client sees
+            // IsAbort.
+            if (task.Status == DownloadStatus.Ready)
+                task.Status = DownloadStatus.Pause;
         }
 
         /// <summary>
-        /// Completed tasks ignore the toggle; any status other than Start, including Stop, starts
-        /// the transfer again.
+        /// Completed tasks ignore the toggle; a running or queued task is paused, and any other
+        /// status, including Stop, starts the transfer again.
         /// </summary>
         public void PauseOrStart(DownloadTask task)
         {
             if (task.Status == DownloadStatus.Completed)
                 return;
-            if (task.Status == DownloadStatus.Start)
+            if (task.Status == DownloadStatus.Start || task.Status == DownloadStatus.Ready)
             {
                 PauseDownload(task);
             }
