@@ -277,6 +277,9 @@ namespace ZalteTec.Controls
         /// <param name="tabId">设置当前Tab的ID</param>
         public void SetCurrent(string tabId)
         {
+            // A control that has not been shown yet (the snapped view until its first snap) gets
+            // its template here, so its tabs exist.
+            ApplyTemplate();
             if (TabContents == null)
                 return;
 
