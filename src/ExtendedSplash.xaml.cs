@@ -28,8 +28,6 @@ namespace ZalteTec
             argument = args;
             splash = args.SplashScreen;
             this.InitializeComponent();
-            // The manifest's splash image, placed where the system splash screen shows it.
-            extendedSplashImage.Source = new BitmapImage(new Uri("ms-appx:///Images/SplashScreen.png"));
             ExtendedSplash_OnResize(null, null);
             this.Loaded += ExtendedSplash_Loaded;
             // The Dismissed event only sets a flag; the timer tick acts on it later.
