@@ -82,7 +82,8 @@ namespace ZalteTec.Common.DragDrop
             AssociatedObject.PointerCanceled -= AssociatedObject_PointerCanceled;
             AssociatedObject.PointerReleased -= AssociatedObject_PointerReleased;
             AssociatedObject.PointerExited -= AssociatedObject_PointerExited;
-            if (!IsCancel)
+            // Without the root panel or a target no drag starts, and the press counts as a tap.
+            if (!IsCancel && CanDrag)
             {
                 DragDropHelper.ListChanged += DragDropHelper_ListChanged;
                 // Reuses the original press event args, so the preview starts at the position of
@@ -216,8 +217,7 @@ namespace ZalteTec.Common.DragDrop
                 DragObject.ContentTemplate = _dragParam.ProhibitDropTemplate;
                 if (CurrentTarget.DropLeave != null)
                     CurrentTarget.DropLeave(CurrentTarget.Target, _dragParam.DragData);
-                if (te == null)
-                    IsInTarget = false;
+                IsInTarget = false;
             }
 
             CurrentTarget = te;
