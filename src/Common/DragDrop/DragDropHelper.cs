@@ -44,6 +44,14 @@ namespace ZalteTec.Common.DragDrop
         }
 
         /// <summary>
+        /// Removes every entry for the element, as its unloading does.
+        /// </summary>
+        public static void RemoveDropHandler(FrameworkElement element)
+        {
+            sender_Unloaded(element, null);
+        }
+
+        /// <summary>
         /// Removes every entry for the element, covering all drag names, without raising
         /// ListChanged.
         /// </summary>

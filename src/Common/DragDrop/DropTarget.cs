@@ -25,8 +25,8 @@ namespace ZalteTec.Common.DragDrop
             new PropertyMetadata(null, DropEventPropertyChanged));
 
         /// <summary>
-        /// Setting this to true registers the element; setting it back to false does not unregister
-        /// it.
+        /// Setting this to true registers the element, and again each time it loads after an
+        /// unload removed it; setting it back to false unregisters it.
         /// </summary>
         public static readonly DependencyProperty CanDropProperty =
         DependencyProperty.RegisterAttached("CanDrop", typeof(bool), typeof(DropElement),
@@ -135,12 +135,28 @@ namespace ZalteTec.Common.DragDrop
             DependencyPropertyChangedEventArgs e)
         {
             var src = d as FrameworkElement;
+            src.Loaded -= CanDropElement_Loaded;
             if (!GetCanDrop(src))
+            {
+                DragDropHelper.RemoveDropHandler(src);
                 return;
+            }
+            src.Loaded += CanDropElement_Loaded;
             var handler = src.GetValue(DropEventProperty) as DropEventHandler;
             // Always registers under the fixed name "DragSong", and with no enter or leave
             // callbacks.
             DragDropHelper.AddDropHandler("DragSong", src, handler, null, null);
+        }
+
+        /// <summary>
+        /// Unloading removes the element's entry, so a load registers it again unless it is still
+        /// listed.
+        /// </summary>
+        static void CanDropElement_Loaded(object sender, RoutedEventArgs e)
+        {
+            var src = sender as FrameworkElement;
+            if (!DragDropHelper.GetTarget("DragSong").Exists(x => x.Target == src))
+                CanDropPropertyChanged(src, null);
         }
     }
 }
