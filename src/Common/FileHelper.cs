@@ -151,9 +151,8 @@ namespace ZalteTec.Common
             {
                 var sf = await StorageFolder.GetFolderFromPathAsync(basefolder);
                 var f =  await CreateFile(sf, filename, createOption);
-                // Returns true whenever the base folder opens, even if the inner CreateFile
-                // returned null.
-                return true;
+                // The inner CreateFile returns null when the file cannot be created.
+                return f != null;
             }
             catch (Exception ex)
             {
@@ -211,26 +210,27 @@ namespace ZalteTec.Common
         /// </summary>
         /// <param name="filePath"></param>
         /// <param name="fileContent"></param>
-        public static async Task WriteFile(string filePath, string fileContent)
+        /// <returns>false when the file could not be created or written</returns>
+        public static async Task<bool> WriteFile(string filePath, string fileContent)
         {
             try
             {
-                // Creates the file only when absent; if creation fails the write is silently
-                // skipped.
+                // Creates the file only when absent; if creation fails nothing is written.
                 if (!(await IsExistFile(filePath)))
                 {
                     var f = await CreateFile(filePath);
                     if (f == null)
-                        return;
+                        return false;
                 }
                 var file = await StorageFile.GetFileFromPathAsync(filePath);
                 // WriteTextAsync replaces the whole content, unlike the StorageFile overloads
                 // below, which append.
                 await FileIO.WriteTextAsync(file, fileContent);
+                return true;
             }
             catch (Exception ex)
             {
-
+                return false;
             }
         }
 
@@ -239,14 +239,15 @@ namespace ZalteTec.Common
         /// </summary>
         /// <param name="file"></param>
         /// <param name="fileContent"></param>
-        public static async Task WriteFile(StorageFile file, string fileContent)
+        /// <returns>false when the text could not be appended</returns>
+        public static async Task<bool> WriteFile(StorageFile file, string fileContent)
         {
             try
             {
-                var stream = await file.OpenAsync(FileAccessMode.ReadWrite);
+                using var stream = await file.OpenAsync(FileAccessMode.ReadWrite);
                 // Positions at the current size, so text is appended to existing content rather
                 // than overwriting it.
-                var outputStream = stream.GetOutputStreamAt(stream.Size);
+                using var outputStream = stream.GetOutputStreamAt(stream.Size);
                 DataWriter writer = new DataWriter(outputStream);
                 writer.WriteString(fileContent);
                 await writer.StoreAsync();
@@ -254,10 +255,12 @@ namespace ZalteTec.Common
                 // outputStream.
                 writer.DetachStream();
                 await outputStream.FlushAsync();
+                return true;
             }
             catch (Exception ex)
             {
                var message =  ex.Message;
+               return false;
             }
         }
 
@@ -266,21 +269,25 @@ namespace ZalteTec.Common
         /// </summary>
         /// <param name="file"></param>
         /// <param name="fileContent"></param>
-        public static async Task WriteFile(StorageFile file, byte[] fileContent)
+        /// <returns>false when the bytes could not be appended</returns>
+        public static async Task<bool> WriteFile(StorageFile file, byte[] fileContent)
         {
             try
             {
-                var stream = await file.OpenAsync(FileAccessMode.ReadWrite);
+                using var stream = await file.OpenAsync(FileAccessMode.ReadWrite);
                 // Appends at the end of the file, as in the text overload.
                 var outputStream = stream.GetOutputStreamAt(stream.Size);
-                DataWriter writer = new DataWriter(outputStream);
+                // Disposing the writer also closes outputStream.
+                using DataWriter writer = new DataWriter(outputStream);
                 writer.WriteBytes(fileContent);
                 await writer.StoreAsync();
                 await outputStream.FlushAsync();
+                return true;
             }
             catch (Exception ex)
             {
                 var message = ex.Message;
+                return false;
             }
         }
         #endregion
@@ -291,19 +298,19 @@ namespace ZalteTec.Common
         /// 删除文件夹
         /// </summary>
         /// <param name="dirPath"></param>
-        /// <returns></returns>
-        public static async void DeleteDir(string dirPath)
+        /// <returns>false when the folder could not be deleted</returns>
+        public static async Task<bool> DeleteDir(string dirPath)
         {
-            // Declared async void, so callers cannot await completion or observe failure; all
-            // errors are swallowed.
             try
             {
                 var dir = await StorageFolder.GetFolderFromPathAsync(dirPath);
                 if (dir != null)
                     await dir.DeleteAsync();
+                return dir != null;
             }
             catch (Exception ex)
             {
+                return false;
             }
         }
 
@@ -311,18 +318,19 @@ namespace ZalteTec.Common
         /// 删除文件
         /// </summary>
         /// <param name="filePath"></param>
-        /// <returns></returns>
-        public static async void DeleteFile(string filePath)
+        /// <returns>false when the file could not be deleted</returns>
+        public static async Task<bool> DeleteFile(string filePath)
         {
-            // Async void like DeleteDir: the deletion may still be running when the call returns.
             try
             {
                 var dir = await StorageFile.GetFileFromPathAsync(filePath);
                 if (dir != null)
                     await dir.DeleteAsync();
+                return dir != null;
             }
             catch (Exception ex)
             {
+                return false;
             }
         }
 
