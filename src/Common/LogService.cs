@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Windows.Storage;
 
@@ -7,11 +8,11 @@ namespace ZalteTec.Common
 {
     /// <summary>
     /// Keeps one log file per calendar day in a local-storage folder. Logging failures are
-    /// swallowed so that a caller never sees an exception from here.
+    /// swallowed so that a caller never sees an exception from here. Appends run one at a time.
     /// </summary>
     public static class LogService
     {
-        private static readonly object LogLocker = new object();
+        private static readonly SemaphoreSlim LogLocker = new SemaphoreSlim(1);
 
         private const string LOGFOLDER = "ZalteTecLog"; 
 
@@ -24,6 +25,7 @@ namespace ZalteTec.Common
             // While IsLog is false, both Log and Error return before touching storage.
             if (!IsLog) return;
 
+            await LogLocker.WaitAsync();
             try
             {
                 // The date is formatted separately from the line's timestamp, so a call spanning
@@ -45,6 +47,10 @@ namespace ZalteTec.Common
             {
                 //just skip;
             }
+            finally
+            {
+                LogLocker.Release();
+            }
         }
 
 
@@ -55,6 +61,7 @@ namespace ZalteTec.Common
         {
             if (!IsLog) return;
 
+            await LogLocker.WaitAsync();
             try
             {
                 string date = DateTime.Now.ToString("yyyy-MM-dd");
@@ -71,6 +78,10 @@ namespace ZalteTec.Common
             catch (Exception)
             {
 
+            }
+            finally
+            {
+                LogLocker.Release();
             }
         }
 
