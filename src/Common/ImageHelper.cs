@@ -37,7 +37,8 @@ namespace ZalteTec.Common
             // once writing is done.
             BitmapImage rltResult = new BitmapImage();
             Windows.Storage.Streams.InMemoryRandomAccessStream ras = new Windows.Storage.Streams.InMemoryRandomAccessStream();
-            Windows.Storage.Streams.DataWriter dw = new Windows.Storage.Streams.DataWriter(ras.GetOutputStreamAt(0));
+            // Disposing the writer closes only its output stream; ras stays open for the image.
+            using Windows.Storage.Streams.DataWriter dw = new Windows.Storage.Streams.DataWriter(ras.GetOutputStreamAt(0));
             dw.WriteBytes(byteContent);
             // StoreAsync must finish before SetSource; until then the bytes may still sit in the
             // writer's buffer rather than in the stream.
