@@ -28,7 +28,7 @@ namespace ZalteTec.Controls
         #endregion
 
         private DispatcherTimer showTimer;
-        private int interval;
+        private int interval = 1000;
         private int times;
         private Panel ParentPanel;
         private void PopupTips_Loaded(object sender, RoutedEventArgs e)
@@ -57,12 +57,10 @@ namespace ZalteTec.Controls
             : this()
         {
             ParentPanel = parent;
-            // interval is never assigned, so it is 0 and this division throws; times is meant to
-            // be a count of ticks.
+            // times is a count of ticks of interval milliseconds each.
             this.times = millionSecond / interval;
             showTimer = new DispatcherTimer();
-            // The timer ticks once per second.
-            showTimer.Interval = TimeSpan.FromMilliseconds(1000);
+            showTimer.Interval = TimeSpan.FromMilliseconds(interval);
             showTimer.Tick += showTimer_Tick;
         }
 
