@@ -248,9 +248,10 @@ namespace ZalteTec.Controls
         }
 
         /// <summary>
-        /// Closing the current tab first goes back to the previous tab, so the removed content is
-        /// never the one showing. The header and content stay in the lists, so OpenTab and
-        /// SetCurrent can show them again by the same index.
+        /// Closing the current tab first goes back to the previous tab, or with none to go back to,
+        /// to the frontmost other header's tab, so the removed content is never the one showing;
+        /// Back no longer leads to the closed tab. The header and content stay in the lists, so
+        /// OpenTab and SetCurrent can show them again by the same index.
         /// </summary>
         void CloseTab(TabHeaderButton tabButton)
         {
@@ -259,10 +260,15 @@ namespace ZalteTec.Controls
                 return;
             if (index == CurrentIndex)//如果关闭的是当前tab则conten区定位到最前一个Button所指向的Tab
             {
-                Back();
+                if (LastIndex == CurrentIndex)
+                    tbBtn_Click(headPanel.Children.OfType<TabHeaderButton>().FirstOrDefault(b => b != tabButton), null);
+                else
+                    Back();
             }
             headPanel.Children.Remove(tabButton);
             contentGrid.Children.Remove(TabContents[index]);
+            if (LastIndex == index)
+                LastIndex = CurrentIndex;
         }
 
         void OpenTab(int index)
