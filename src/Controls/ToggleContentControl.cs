@@ -28,7 +28,7 @@ namespace ZalteTec.Controls
 
         public static readonly DependencyProperty OffContentProperty =
        DependencyProperty.Register("OffContent", typeof(FrameworkElement), typeof(ToggleContentControl)
-       , new PropertyMetadata(null));
+       , new PropertyMetadata(null, OffContentChanged));
 
         public FrameworkElement OffContent
         {

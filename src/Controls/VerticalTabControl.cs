@@ -44,7 +44,8 @@ namespace ZalteTec.Controls
             headPanel = GetTemplateChild("PART_Head") as StackPanel;
             contentGrid = GetTemplateChild("RootElement") as Grid;
 
-            // Reuses the horizontal storyboards; the vertical offsets are written into their
+            // The application's ToRight_story and ToLeft_story move a page along Y (not the tab
+            // control's template stories of the same names); the offsets are written into their
             // animations on every switch.
             ToButtom_story = TabCommon.GetResource("ToRight_story") as Storyboard;
             ToTop_story = TabCommon.GetResource("ToLeft_story") as Storyboard;
@@ -125,6 +126,9 @@ namespace ZalteTec.Controls
                 hideTab = TabContents[CurrentIndex];
                 showTab = TabContents[index];
                 moveStory = ToButtom_story;
+                // A slide still running the other way is stopped too, so only one story moves the
+                // pages.
+                ToTop_story.Stop();
                 moveStory.Stop();
                 if (!double.IsNaN(height))
                 {
@@ -143,6 +147,7 @@ namespace ZalteTec.Controls
                 hideTab = TabContents[CurrentIndex];
                 showTab = TabContents[index];
                 moveStory = ToTop_story;
+                ToButtom_story.Stop();
                 moveStory.Stop();
                 if (!double.IsNaN(height))
                 {
