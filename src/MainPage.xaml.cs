@@ -18,7 +18,8 @@ namespace ZalteTec
     {
 
         /// <summary>
-        /// Captured once, on the first layout pass, and reused for every later view state.
+        /// The height is captured once, on the first layout pass; the width is the screen's,
+        /// taken from the window whenever it is full or filled.
         /// </summary>
         private double FullWidth;
         private double FullHeight;
@@ -69,13 +70,18 @@ namespace ZalteTec
         // Change the layout orientation.
         void SetCurrentOrientation(Control viewStateAwareControl)
         {
-            // Zero means not yet measured; after the first call the size is never taken again.
+            // Zero means not yet measured; after the first call the height is never taken again.
             if (FullHeight==0) {
                 FullHeight = this.ActualHeight;
-                FullWidth = this.ActualWidth;
             }
 
             string state = GetViewState();
+            // A filled window is the screen less the 320-wide snapped view; a snapped or portrait
+            // window keeps the width last taken.
+            if (state == "Full")
+                FullWidth = Window.Current.Bounds.Width;
+            else if (state == "Fill")
+                FullWidth = Window.Current.Bounds.Width + 320;
             
             // The visual state is applied every time, but the size and layout work below runs only
             // when the state really changes.
