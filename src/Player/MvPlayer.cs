@@ -149,13 +149,12 @@ namespace ZalteTec.Player
 
         public override void AddToParent(Panel panel)
         {
-            // An element can have only one parent, so it is detached first. This removes every
-            // child of the old parent, not only the player, even when the old parent is the same
-            // panel.
+            // An element can have only one parent, so it is detached first, even when the old
+            // parent is the same panel; the old parent's other children stay.
             Panel parentPanel = VisualTreeHelper.GetParent(this.mediaPlayer) as Panel;
             if (parentPanel!=null)
             {
-                parentPanel.Children.Clear();
+                parentPanel.Children.Remove(this.mediaPlayer);
             }
             panel.Children.Add(this.mediaPlayer);
         }

@@ -159,11 +159,11 @@ namespace ZalteTec.Player
         public override void AddToParent(Panel panel)
         {
             // A MediaElement can have only one parent, so it is detached from the old panel first;
-            // this clears every child of that panel, not just the player.
+            // the panel's other children stay.
             Panel parent = VisualTreeHelper.GetParent(mediaPlayer) as Panel;
             if (parent != null)
             {
-                parent.Children.Clear();
+                parent.Children.Remove(mediaPlayer);
             }
             panel.Children.Add(mediaPlayer);
         }
