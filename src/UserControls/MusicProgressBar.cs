@@ -125,12 +125,15 @@ namespace ZalteTec.UserControls
 
         public void SetPlayer(PlayerBase player)
         {
+            // Removing from the previous player before adding keeps one subscription per handler,
+            // on the current player only, when SetPlayer is called again.
+            if (this.Player != null)
+            {
+                this.Player.PlayEventChanged -= new EventHandler<PlayerStateEventArgs>(this.Player_PlayEventChanged);
+                this.Player.DownloadProgressChanged -= new RoutedEventHandler(this.Player_DownloadProgressChanged);
+            }
             this.Player = player;
-            // Removing before adding keeps one subscription per handler when SetPlayer is called
-            // again with the same player.
-            this.Player.PlayEventChanged -= new EventHandler<PlayerStateEventArgs>(this.Player_PlayEventChanged);
             this.Player.PlayEventChanged += new EventHandler<PlayerStateEventArgs>(this.Player_PlayEventChanged);
-            this.Player.DownloadProgressChanged -= new RoutedEventHandler(this.Player_DownloadProgressChanged);
             this.Player.DownloadProgressChanged += new RoutedEventHandler(this.Player_DownloadProgressChanged);
         }
 

@@ -108,17 +108,22 @@ namespace ZalteTec.Views
 
         private void RegisterEvent()
         {
+            ctrlPanel.PlayEvent -= PlayButton_Click;
             ctrlPanel.PlayEvent += PlayButton_Click;
+            ctrlPanel.PlayNext -= NextButton_Click;
             ctrlPanel.PlayNext += NextButton_Click;
+            ctrlPanel.PlayPrev -= LastButton_Click;
             ctrlPanel.PlayPrev += LastButton_Click;
+            ctrlPanel.PauseEvent -= PauseButton_Click;
             ctrlPanel.PauseEvent += PauseButton_Click;
+            ctrlPanel.VolumeChanged -= ctrlPanel_VolumeChanged;
             ctrlPanel.VolumeChanged += ctrlPanel_VolumeChanged;
 
 
 
-            // The handler is removed before it is added, so running this again (Loaded can fire
-            // more than once) does not call it twice. The ctrlPanel and searchPane handlers are
-            // added with no removal, so they stack up if this runs again.
+            // Each handler is removed before it is added, so running this again (Loaded can fire
+            // more than once) does not call it twice. The Messenger listeners have no removal, so
+            // they stack up if this runs again.
             tabControl.TabChanged -= tabControl_TabChanged;
             tabControl.TabChanged += tabControl_TabChanged;
             Messenger.AddListener<object, object>(this, "SetMvFullScreen",
@@ -149,6 +154,7 @@ namespace ZalteTec.Views
             mainViewModel.PlayStatusChanged += mainViewModel_PlayStatusChanged;
 
             searchPane = SearchPane.GetForCurrentView();
+            searchPane.QuerySubmitted -= searchPane_QuerySubmitted;
             searchPane.QuerySubmitted += searchPane_QuerySubmitted;
         }
 
