@@ -63,8 +63,8 @@ namespace ZalteTec.ViewModels
             {
                 SongInfo newSong = song as SongInfo;
                 // Updates the stored copy with the same GUID, so saved entries pick up the new
-                // local path.
-                SongInfo oldSong = SongDictionary.GetByGuid(newSong.GUID);
+                // local path. Before the play list has loaded there is no stored copy.
+                SongInfo oldSong = SongDictionary == null ? null : SongDictionary.GetByGuid(newSong.GUID);
                 if (oldSong != null)
                 {
                     oldSong.LocalPath = newSong.LocalPath;
@@ -220,8 +220,9 @@ namespace ZalteTec.ViewModels
         private void SaveToXml()
         {
             StorageFolder folder = ApplicationData.Current.LocalFolder;
-            // An empty dictionary is never written, so the file keeps its previous contents.
-            if (SongDictionary == null || SongDictionary.Count < 1)
+            // A list not yet loaded is never written, so the file keeps its previous contents. An
+            // empty one is, so a deleted last folder stays deleted.
+            if (SongDictionary == null)
             {
                 return;
             }
@@ -236,8 +237,12 @@ namespace ZalteTec.ViewModels
         /// </summary>
         public void Play()
         {
-            // Playing makes the viewed folder the list that next and previous move through.
-            CurrentPlayList = CurrentList;
+            // Playing a song of the viewed folder makes it the list that next and previous move
+            // through; a song sent by next or previous plays on in the playing list.
+            if (CurrentList != null && CurrentList.Contains(SelectSong))
+            {
+                CurrentPlayList = CurrentList;
+            }
             Messenger.Send(this, "PlaySongMsg", new SelectSongMsg(SelectSong, CurrentPlayList));
         }
         /// <summary>
@@ -443,8 +448,14 @@ namespace ZalteTec.ViewModels
         {
             if (string.IsNullOrEmpty(name))
             {
-                // The suffix is the folder count plus one. With 3 folders this gives "默认列表4".
-                name = string.Format("{0}{1}", DEFAULT_LISTNAME, SongDictionary.Count + 1);
+                // The suffix is the folder count plus one. With 3 folders this gives "默认列表4",
+                // or the next free number if that name is taken, e.g. after a folder was deleted.
+                int number = SongDictionary.Count + 1;
+                name = string.Format("{0}{1}", DEFAULT_LISTNAME, number);
+                while (SongDictionary.ContainsKey(name))
+                {
+                    name = string.Format("{0}{1}", DEFAULT_LISTNAME, ++number);
+                }
             }
             SongDictionary.Add(name, new List<SongInfo>());
             OnPropertyChanged("SongDictionary");
@@ -484,9 +495,10 @@ namespace ZalteTec.ViewModels
             {
                 return;
             }
-            // An existing entry is found by GUID and removed from its old folder. Otherwise a copy
-            // is stored so the caller's object is left unchanged.
-            if (song.songType == SongType.PlayList || SongDictionary.IsExist(song))
+            // An existing entry is found by GUID and removed from its old folder. Otherwise, as for
+            // a play list song whose folder was deleted, a copy is stored so the caller's object is
+            // left unchanged.
+            if (SongDictionary.IsExist(song))
             {
                 song = SongDictionary.GetByGuid(song.GUID);
                 FolderModel folder = SongDictionary.GetByName(song.FolderName);

@@ -120,5 +120,49 @@ namespace ZalteTec.Tests
             }
             Assert.Equal(new[] { "saved", "new" }, saved.GetByName("默认列表").List.Select(x => x.title));
         }
+
+        [Fact]
+        public void NextPlaysOnInThePlayingFolderWhileAnotherIsViewed()
+        {
+            var first = new SongInfo { title = "1" };
+            var second = new SongInfo { title = "2" };
+            var saved = Saved(first, second);
+            saved.Add("road", new List<SongInfo> { new SongInfo { title = "3" } });
+            var playlist = Loaded(saved, Task.CompletedTask);
+            playlist.SelectSong = first;
+            playlist.Play();
+            playlist.SelectFolder = saved[1];
+
+            SelectSongMsg played = null;
+            Messenger.AddListener(this, "PlaySongMsg", (o, msg) => played = msg as SelectSongMsg);
+            Messenger.Send(this, "PlayNextMsg", new PlayNextMsg { CurrentPlayType = SongType.PlayList, CurrentStatus = PlayStatus.Playing });
+            Assert.Same(second, played.selectSong);
+            Assert.Same(saved[0].List, played.CurrentList);
+        }
+
+        [Fact]
+        public void APathChangeBeforeThePlaylistHasLoadedIsIgnored()
+        {
+            var playlist = Loaded(Saved(), Task.CompletedTask);
+            playlist.SongDictionary = null;
+            Assert.Null(Record.Exception(() => Messenger.Send(this, "LocalPathChanged", new SongInfo { LocalPath = "a.mp3" })));
+        }
+
+        [Fact]
+        public void AfterAFolderIsDeletedANewOneTakesAFreeNameAndItsSongCanBeMoved()
+        {
+            var orphan = new SongInfo { title = "gone", songType = SongType.PlayList, FolderName = "默认列表2" };
+            var saved = Saved(new SongInfo { title = "kept" });
+            saved.Add("默认列表2", new List<SongInfo> { orphan });
+            saved.Add("默认列表3", new List<SongInfo>());
+            var playlist = Loaded(saved, Task.CompletedTask);
+
+            Record.Exception(() => playlist.DeleteFolder("默认列表2"));
+            Record.Exception(() => playlist.AddFolder());
+            Assert.Equal(new[] { "默认列表", "默认列表3", "默认列表4" }, playlist.SongDictionary.Select(x => x.Name));
+
+            Record.Exception(() => playlist.MoveToFolder("默认列表", orphan));
+            Assert.Equal(new[] { "kept", "gone" }, playlist.SongDictionary.GetByName("默认列表").List.Select(x => x.title));
+        }
     }
 }
