@@ -225,7 +225,7 @@ namespace ZalteTec.ViewModels
         #region 数据
         /// <summary>
         /// Set by Play when the selected MV has no video info yet. The GetMvInfo callback plays and
-        /// clears it once the info arrives.
+        /// clears it once the info arrives; Pause clears it.
         /// </summary>
         private bool NeedToPlay;
 
@@ -297,6 +297,12 @@ namespace ZalteTec.ViewModels
                         VideoInfo info = new VideoInfo();
                         info.Load(x.Data.ToString());
                         model.CurrentMvInfo = info;
+                        // A reply for an MV that is no longer selected only keeps its info; the
+                        // player stays with the selected one.
+                        if (model != SelectMV)
+                        {
+                            return;
+                        }
                         ResetSource(model);
                         if (NeedToPlay)
                         {
@@ -347,6 +353,8 @@ namespace ZalteTec.ViewModels
 
         public void Pause()
         {
+            // A play still waiting for the info is called off too.
+            NeedToPlay = false;
             if (SelectMV == null || SelectMV.CurrentMvInfo == null)
             {
                 return;
@@ -429,8 +437,7 @@ namespace ZalteTec.ViewModels
 
         private void ResetSource(MvModel model)
         {
-            // Plays the model whose info was fetched, even if SelectMV has changed since. Callers
-            // call it only after model.CurrentMvInfo is set.
+            // Callers pass the selected MV, and only after its CurrentMvInfo is set.
             Player.SetSource(model.CurrentMvInfo.url);
             // A new source always starts from the beginning.
             Player.SetPosition(0);
@@ -458,9 +465,14 @@ namespace ZalteTec.ViewModels
                 case PlayEvent.Stop:
                     break;
                 case PlayEvent.PlayEnd:
-                    // Playback advances automatically when an MV ends. After the last item it just
-                    // stops.
+                    // Playback advances automatically when an MV ends. After the last item it stops,
+                    // and that MV's status goes back to Normal.
+                    MvModel ended = SelectMV;
                     PlayNext();
+                    if (ended != null && ended == SelectMV)
+                    {
+                        ChangePlayStatus(PlayStatus.Normal);
+                    }
                     break;
             }
         }
