@@ -115,13 +115,15 @@ namespace ZalteTec.ViewModels
                 strFileName = GetWebSongLyricFileName(webSong);
                 strfilePath = GetWebSongLyricFilePath(strFileName);
             }
-            // Both paths are relative folder\folder\file strings built by the helpers below.
-            StorageFile file = await StorageFile.GetFileFromPathAsync(strfilePath);
+            // Both paths are relative folder\folder\file strings built by the helpers below, looked
+            // up in the app's local folder; a missing file gives null.
+            StorageFile file = await ApplicationData.Current.LocalFolder.TryGetItemAsync(strfilePath) as StorageFile;
             if (file != null)//如果文件存在直接读取
             {
-                IRandomAccessStream stream = await file.OpenAsync(FileAccessMode.Read);
+                using IRandomAccessStream stream = await file.OpenAsync(FileAccessMode.Read);
                 IInputStream inStream = stream.GetInputStreamAt(0);
-                DataReader reader = new DataReader(inStream);
+                // Disposing the reader also closes inStream.
+                using DataReader reader = new DataReader(inStream);
                 // Loads the whole file in one call; its size is cast to uint.
                 await reader.LoadAsync((uint)stream.Size);
                 string strContent = reader.ReadString(reader.UnconsumedBufferLength);
@@ -168,7 +170,7 @@ namespace ZalteTec.ViewModels
         /// </summary>
         private string GetLocalSongLyricFilePath(string fileName)
         {
-            return string.Format("{0}\\{1}\\{2}", LYRIC_FILEFOLDER, LYRIC_WEB_FILEFOLDER, fileName);
+            return string.Format("{0}\\{1}\\{2}", LYRIC_FILEFOLDER, LYRIC_LOCAL_FILEFOLDER, fileName);
         }
         private void SetMusicLyricSource(string strContent)
         {
