@@ -663,6 +663,12 @@ namespace ZalteTec.ViewModels
         {
             try
             {
+                // The previous song is set back to Normal first, so its list entry no longer shows
+                // as playing or paused.
+                if (SelectSong != null)
+                {
+                    ChangePlayStatus(PlayStatus.Normal);
+                }
                 // The song is selected before the file is opened, so on failure it is the one
                 // marked missing.
                 SelectSong = msg.Song;
