@@ -113,11 +113,11 @@ namespace ZalteTec.Network
                 response = await httpclient.GetAsync(new Uri(url, UriKind.RelativeOrAbsolute));
                 await wc_OpenReadCompleted(response, localPath);
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
-                // Every failure ends here, so the file is not written and OnDownloadCompleted is
-                // never raised; the caller cannot tell a failure from success.
-                string s = e.Message;
+                // The file is not written and OnDownloadCompleted is not raised, so the failure is
+                // passed on to the caller's await.
+                throw;
             }
 
         }
