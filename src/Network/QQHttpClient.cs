@@ -1,5 +1,6 @@
 using ZalteTec.Common;
 using ZalteTec.Models;
+using ZalteTec.Models.Enum;
 using System;
 using System.IO;
 using System.Linq;
@@ -147,33 +148,32 @@ namespace ZalteTec.Network
             CookieCollection cookies = new CookieCollection { new Cookie("zaltetec_uin", "34567890"), new Cookie("zaltetec_key", "34567890"), new Cookie("zaltetec_fromtag", "31") };
             req.CookieContainer.Add(req.RequestUri, cookies);
             req.Method = "GET";
-            // Returns at once; the file is written later on the callback thread by handleResponse,
-            // and localPath is not passed on.
-            req.BeginGetResponse(new AsyncCallback(this.handleResponse), req);
+            // Returns at once; the file is written later on the callback thread by handleResponse.
+            req.BeginGetResponse(asyncResult => this.handleResponse(asyncResult, task, localPath), req);
 
         }
 
         /// <summary>
-        /// async void: exceptions other than WebException are not caught here and cannot be
-        /// observed by the caller.
+        /// async void: every failure is caught here and reaches the caller as the task's Failed
+        /// status.
         /// </summary>
-        private async void handleResponse(IAsyncResult asyncResult)
+        private async void handleResponse(IAsyncResult asyncResult, DownloadTask downloadTask, string localPath)
         {
             try
             {
                 HttpWebRequest req = (HttpWebRequest)asyncResult.AsyncState;
-                HttpWebResponse rsp = (HttpWebResponse)req.EndGetResponse(asyncResult);//获取远程stream
+                using HttpWebResponse rsp = (HttpWebResponse)req.EndGetResponse(asyncResult);//获取远程stream
 
                 byte[] readBuff = new byte[4096];//分段读取，防止数据过大 导致内存溢出
                 //应用内容写入文件
                 //文件读写必须用异步， 不可直接调用
                 StorageFolder task = await KnownFolders.MusicLibrary.CreateFolderAsync("ZalteTec", CreationCollisionOption.OpenIfExists);
-                // Always writes to this fixed name, replacing the previous file, regardless of the
-                // task or path requested.
-                StorageFile target = await task.CreateFileAsync("soso.png", CreationCollisionOption.ReplaceExisting);
-                IRandomAccessStream wStream = await target.OpenAsync(FileAccessMode.ReadWrite);
+                // Writes to the requested name, replacing any earlier file of that name.
+                StorageFile target = await task.CreateFileAsync(localPath, CreationCollisionOption.ReplaceExisting);
+                using IRandomAccessStream wStream = await target.OpenAsync(FileAccessMode.ReadWrite);
                 IOutputStream output = wStream.GetOutputStreamAt(0);
-                DataWriter dw = new DataWriter(output);
+                // Disposing the writer also closes the output stream.
+                using DataWriter dw = new DataWriter(output);
                 using (Stream s = rsp.GetResponseStream())
                 {
                     // Stream.Read returning 0 marks end of stream; reads are synchronous inside
@@ -193,10 +193,10 @@ namespace ZalteTec.Network
                     await output.FlushAsync();
                 }
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
                 string ss = ex.Message;
-
+                UIHelper.RunInDispatcher(this, () => downloadTask.Status = DownloadStatus.Failed);
             }
         }
         private async void PushData(Stream input)
