@@ -104,7 +104,8 @@ namespace ZalteTec.Network
 
                 HttpMessageHandler handler = new HttpClientHandler();
                 handler = new PlugInHandler(handler);
-                var httpclient = new HttpClient(handler);
+                // Disposing the client also releases its handler and connections.
+                using var httpclient = new HttpClient(handler);
                 // The body is buffered, so a response above this many bytes (about 100 MB) makes
                 // GetAsync throw and nothing is written.
                 httpclient.MaxResponseContentBufferSize = 100000000;
