@@ -113,6 +113,8 @@ namespace ZalteTec.Network
                 // by the handler for the next request; its response is discarded.
                 var response = await httpclient.GetAsync("http://qzone-music.qq.com/fcg-bin/fcg_set_musiccookie.fcg?fromtag=31");
                 response = await httpclient.GetAsync(new Uri(url, UriKind.RelativeOrAbsolute));
+                // An error reply such as 404 is a failed download, not the file's content.
+                response.EnsureSuccessStatusCode();
                 await wc_OpenReadCompleted(response, localPath);
             }
             catch (System.Exception)
