@@ -30,13 +30,15 @@ namespace ZalteTec.Network
             var folder = await Windows.Storage.KnownFolders.MusicLibrary.CreateFolderAsync(DOWNLOAD_FOLDER, Windows.Storage.CreationCollisionOption.OpenIfExists);
             var file = await folder.CreateFileAsync(filename, Windows.Storage.CreationCollisionOption.ReplaceExisting);
 
-            // The operation is created but never started, and it is removed from the list before
-            // the method returns. The only effect on the item is the status change.
+            // The operation stays in the list while it runs and is removed once it has ended.
             var task = Downloader.CreateDownload(new Uri(item.href3), file);
             DownloadList.Add(task);
             try
             {
                 item.Status = DownloadStatus.Start;
+                await task.StartAsync();
+                item.LocalPath = file.Path;
+                item.Status = DownloadStatus.Completed;
             }
             catch (Exception)
             {
@@ -73,11 +75,18 @@ namespace ZalteTec.Network
         {
             var downloadTask = asyncResult.AsyncState as RequestState;
             var task = downloadTask.Task;
-            // An abort requested before the response arrives is honoured without calling
-            // EndGetResponse, so no file is created.
+            // An abort requested before the response arrives is honoured before any file is
+            // created; the response is still ended and closed, so its connection is released.
             if (task.IsAbort)
             {
                 ChangeTaskStaus(task, DownloadStatus.Stop);
+                try
+                {
+                    downloadTask.Request.EndGetResponse(asyncResult).Dispose();
+                }
+                catch (System.Net.WebException)
+                {
+                }
                 return;
             }
 
