@@ -247,15 +247,15 @@ namespace ZalteTec.Protocol
         private int parseOffset(string str)
         {
             string[] s = Regex.Split(str, "\\:");
-            // Anything other than exactly "key:value" gives 0, not int.MaxValue, so the caller's
-            // check always passes and mOffset becomes 0 for such tags.
+            // Anything other than exactly "offset:value" gives int.MaxValue, so the caller goes on
+            // to the line's next tag.
             if (s.Length != 2)
             {
-                return 0;
+                return int.MaxValue;
             }
             if (!s[0].Equals(OFFSET_TAG, StringComparison.OrdinalIgnoreCase))
             {
-                return 0;
+                return int.MaxValue;
             }
             int offset = 0;
             if (int.TryParse(s[1], out offset))
