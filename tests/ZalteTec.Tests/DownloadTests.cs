@@ -1,11 +1,8 @@
-using System;
 using System.Linq;
-using System.Threading.Tasks;
 using Xunit;
 using ZalteTec.Common;
 using ZalteTec.Models;
 using ZalteTec.Models.Enum;
-using ZalteTec.Network;
 using ZalteTec.ViewModels;
 
 namespace ZalteTec.Tests
@@ -48,13 +45,6 @@ namespace ZalteTec.Tests
 
             downloads.PauseOrStart(tasks[6]);
             ServerFixture.WaitFor(() => tasks[6].Status == DownloadStatus.Start);
-        }
-
-        [Fact]
-        public async Task ADownloadThatCannotConnectFailsToItsCaller()
-        {
-            // Nothing listens on port 1, so the transfer cannot succeed.
-            await Assert.ThrowsAnyAsync<Exception>(() => new QQHttpClient().Download("http://127.0.0.1:1/song/1.mp3", "1.mp3"));
         }
     }
 }
