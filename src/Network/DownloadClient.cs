@@ -156,6 +156,7 @@ namespace ZalteTec.Network
                                     if (webResponse.ContentLength >= 0 && totalSize != webResponse.ContentLength)
                                     {
                                         ChangeTaskStaus(task, DownloadStatus.Failed);
+                                        UIHelper.RunInDispatcher(this, () => downloadTask.OnCompleted(task, null));
                                         await ZalteTec.Common.LogService.Error("Download Failed", $"ERROR MSG：{"读取的字节数不等于ContentLength，说明流被异常关闭"}, URL:{request.RequestUri.ToString()}, Read:{totalSize}, ContentLength:{webResponse.ContentLength}, LocalPath:{task.FileName}");
                                     }
                                     else
@@ -193,6 +194,8 @@ namespace ZalteTec.Network
                 // Any failure while requesting, opening the file or reading lands here. The error
                 // log call is not awaited.
                 ChangeTaskStaus(task, DownloadStatus.Failed);
+                // Queued after the status, so the callback sees the failed task.
+                UIHelper.RunInDispatcher(this, () => downloadTask.OnCompleted(task, null));
                 ZalteTec.Common.LogService.Error("Download Failed", $"ERROR MSG：{ex.Message}, URL:{request.RequestUri.ToString()}, LocalPath:{task.FileName}");
             }
         }
