@@ -13,12 +13,12 @@ namespace ZalteTec.Common
         {
             try
             {
-                StorageFile storageFile2 = 
+                StorageFile storageFile = 
                     await ApplicationData.Current.LocalFolder.CreateFileAsync(filename, CreationCollisionOption.ReplaceExisting);
 
-                if (storageFile2 != null)
+                if (storageFile != null)
                 {
-                    var fs = await storageFile2.OpenAsync(FileAccessMode.ReadWrite);
+                    var fs = await storageFile.OpenAsync(FileAccessMode.ReadWrite);
                     // Writes from offset 0 of a stream opened ReadWrite on a file just created
                     // with ReplaceExisting, so the file holds exactly byteContent.
                     var stream = fs.GetOutputStreamAt(0);
@@ -323,10 +323,10 @@ namespace ZalteTec.Common
         {
             try
             {
-                var dir = await StorageFile.GetFileFromPathAsync(filePath);
-                if (dir != null)
-                    await dir.DeleteAsync();
-                return dir != null;
+                var file = await StorageFile.GetFileFromPathAsync(filePath);
+                if (file != null)
+                    await file.DeleteAsync();
+                return file != null;
             }
             catch (Exception ex)
             {
@@ -445,8 +445,8 @@ namespace ZalteTec.Common
                 // MusicView suits album art for audio files.
                 Windows.Storage.FileProperties.ThumbnailMode tnMode = Windows.Storage.FileProperties.ThumbnailMode.MusicView;
                 // Requested size in pixels; the system may return a thumbnail of a different size.
-                uint requestMode = 100;
-                var tn = await file.GetThumbnailAsync(tnMode, requestMode);
+                uint requestedSize = 100;
+                var tn = await file.GetThumbnailAsync(tnMode, requestedSize);
                 // The call can return null when no thumbnail is available, which ends in the final
                 // null return.
                 if (tn != null)

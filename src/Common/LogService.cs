@@ -38,10 +38,10 @@ namespace ZalteTec.Common
                 // OpenIfExists on both folder and file lets the first write of a day create them
                 // and later writes reuse them.
                 var folder = await ApplicationData.Current.LocalFolder.CreateFolderAsync(LOGFOLDER, CreationCollisionOption.OpenIfExists);
-                var httpfile = await folder.CreateFileAsync(fileName, CreationCollisionOption.OpenIfExists);
+                var logFile = await folder.CreateFileAsync(fileName, CreationCollisionOption.OpenIfExists);
                 // Appends a single line, e.g. "[2020-01-02 10:30:00]Title  message" into
                 // 2020-01-02.log.
-                await FileIO.AppendLinesAsync(httpfile, new string[] { content });
+                await FileIO.AppendLinesAsync(logFile, new string[] { content });
             }
             catch (Exception)
             {
@@ -72,8 +72,8 @@ namespace ZalteTec.Common
                             DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), title, message);
 
                 var folder = await ApplicationData.Current.LocalFolder.CreateFolderAsync(LOGFOLDER, CreationCollisionOption.OpenIfExists);
-                var httpfile = await folder.CreateFileAsync(fileName, CreationCollisionOption.OpenIfExists);
-                await FileIO.AppendLinesAsync(httpfile, new string[] { content });
+                var logFile = await folder.CreateFileAsync(fileName, CreationCollisionOption.OpenIfExists);
+                await FileIO.AppendLinesAsync(logFile, new string[] { content });
             }
             catch (Exception)
             {

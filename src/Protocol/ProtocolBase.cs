@@ -77,18 +77,17 @@ namespace ZalteTec.Protocol
                     {
                         // ISD replies are zlib data after the header and are inflated one byte at
                         // a time until Read returns -1.
-                        MemoryStream mousefim = new MemoryStream();
-                        mousefim.Position = 0;
-                        mousefim.Write(byteReceiveData, HeadLength, byteReceiveData.Length - HeadLength);
+                        MemoryStream msCom = new MemoryStream();
+                        msCom.Position = 0;
+                        msCom.Write(byteReceiveData, HeadLength, byteReceiveData.Length - HeadLength);
 
-                        mousefim.Seek(0, System.IO.SeekOrigin.Begin);
-                        ZInputStream inputStream = new ZInputStream(mousefim);
+                        msCom.Seek(0, System.IO.SeekOrigin.Begin);
+                        ZInputStream inputStream = new ZInputStream(msCom);
 
                         int num = 0;
-                        int minus_one = -1;
 
                         MemoryStream msUnCom = new MemoryStream();
-                        while (minus_one != (num = inputStream.Read()))
+                        while (-1 != (num = inputStream.Read()))
                         {
                             byte value = (byte)num;
                             msUnCom.WriteByte(value);

@@ -52,7 +52,6 @@ namespace ZalteTec.Protocol
             }
             if (imgUrl.Length > 0)
             {
-                ImageHelper ih = new ImageHelper();
                 songInfo.imgUrl = imgUrl;
             }
         }

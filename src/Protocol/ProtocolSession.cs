@@ -34,8 +34,8 @@ namespace ZalteTec.Protocol
 
         protected override void Parse(string strContent)
         {
-            XElement login = XElement.Parse(strContent);
-            XElement body = login.Element("body");
+            XElement element = XElement.Parse(strContent);
+            XElement body = element.Element("body");
             XElement session = body.Element("session");
             // uid and sid go into static client info that every later request formats into its
             // post data, so a session must come before other calls; a missing element throws.

@@ -55,7 +55,7 @@ namespace ZalteTec.Common.DragDrop
             var mainPage = Window.Current.Content as UserControl;
             if (mainPage == null)
                 return false;
-            mainCanvs = mainPage.Content as Panel; ;
+            mainCanvs = mainPage.Content as Panel;
             if (mainCanvs == null)
                 return false;
             return true;
@@ -172,7 +172,7 @@ namespace ZalteTec.Common.DragDrop
             DragObject.ContentTemplate = _dragParam.ProhibitDropTemplate;
 
             Point p = e.GetCurrentPoint(mainCanvs).Position;
-            // _offset stays (0, 0) in the shown code, so the preview's top-left corner follows the
+            // _offset stays (0, 0) in this class, so the preview's top-left corner follows the
             // pointer exactly.
             _dragTranslate.X = p.X - _offset.X;
             _dragTranslate.Y = p.Y - _offset.Y;
