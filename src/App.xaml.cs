@@ -123,11 +123,11 @@ namespace ZalteTec
                 var eSplash = args.SplashScreen;
                 // The splash page is built before the Dismissed hook, so it can take over once the
                 // system splash screen goes away.
-                ExtendedSplash mainPage = new ExtendedSplash(args, false);
+                ExtendedSplash extendedSplash = new ExtendedSplash(args, false);
                 // Subscribed before Activate, so the Dismissed event cannot fire before the
                 // handler is attached.
-                eSplash.Dismissed += mainPage.dismissedEventHandler;
-                Window.Current.Content = mainPage;
+                eSplash.Dismissed += extendedSplash.dismissedEventHandler;
+                Window.Current.Content = extendedSplash;
 
                 // Activate comes only after Content is set, so the window never shows empty.
                 Window.Current.Activate();
@@ -171,11 +171,10 @@ namespace ZalteTec
 
         void ActiveByFile(IRootPage mainView, FileActivatedEventArgs args)
         {
-            FileActivatedEventArgs eventArgs = args;
             // Guards against null or empty input, so PlayFiles only ever gets at least one file.
-            if (mainView != null && eventArgs != null && eventArgs.Files != null && eventArgs.Files.Count > 0)
+            if (mainView != null && args != null && args.Files != null && args.Files.Count > 0)
             {
-                mainView.PlayFiles(eventArgs.Files);
+                mainView.PlayFiles(args.Files);
             }
         }
 

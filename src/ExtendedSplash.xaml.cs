@@ -100,12 +100,11 @@ namespace ZalteTec
 
         private void ActiveByFile(MainPage mainView, FileActivatedEventArgs args)
         {
-            var _args = args;
             // Empty or missing file lists are ignored; nothing is played.
-            if (mainView != null && _args != null &&
-                _args.Files != null && _args.Files.Count > 0)
+            if (mainView != null && args != null &&
+                args.Files != null && args.Files.Count > 0)
             {
-                mainView.PlayFiles(_args.Files);
+                mainView.PlayFiles(args.Files);
             }
         }
 

@@ -20,11 +20,11 @@ namespace HtmlExtractor
             b[0] = b[1];
             b[1] = t;
             // Subtracting 0x8080 clears each byte's high bit, e.g. 0xB0A1 becomes 0x3021.
-            ushort sss = (ushort)(BitConverter.ToUInt16(b, 0) - 0x8080);
-            ushort ss;
-            if (gb2312toUnicode.TryGetValue(sss, out ss))
+            ushort gbCode = (ushort)(BitConverter.ToUInt16(b, 0) - 0x8080);
+            ushort unicode;
+            if (gb2312toUnicode.TryGetValue(gbCode, out unicode))
             {
-                gbchar = Encoding.Unicode.GetChars(BitConverter.GetBytes(ss))[0];
+                gbchar = Encoding.Unicode.GetChars(BitConverter.GetBytes(unicode))[0];
                 return true;
             }
             else

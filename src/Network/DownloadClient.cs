@@ -49,7 +49,7 @@ namespace ZalteTec.Network
 
         public void DownloadFile(DownloadTask task, System.EventHandler completedCallback)
         {
-            System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.CreateHttp(task.href3);
+            System.Net.HttpWebRequest request = System.Net.WebRequest.CreateHttp(task.href3);
             request.Method = "GET";
             request.CookieContainer = new System.Net.CookieContainer();
             System.Net.CookieCollection myCookieCollection = new System.Net.CookieCollection
@@ -73,8 +73,8 @@ namespace ZalteTec.Network
         }
         private async void handleResponseAsync(IAsyncResult asyncResult)
         {
-            var downloadTask = asyncResult.AsyncState as RequestState;
-            var task = downloadTask.Task;
+            var state = asyncResult.AsyncState as RequestState;
+            var task = state.Task;
             // An abort requested before the response arrives is honoured before any file is
             // created; the response is still ended and closed, so its connection is released.
             if (task.IsAbort)
@@ -82,7 +82,7 @@ namespace ZalteTec.Network
                 ChangeTaskStaus(task, DownloadStatus.Stop);
                 try
                 {
-                    downloadTask.Request.EndGetResponse(asyncResult).Dispose();
+                    state.Request.EndGetResponse(asyncResult).Dispose();
                 }
                 catch (System.Net.WebException)
                 {
@@ -90,7 +90,7 @@ namespace ZalteTec.Network
                 return;
             }
 
-            var request = (System.Net.HttpWebRequest)downloadTask.Request;
+            var request = (System.Net.HttpWebRequest)state.Request;
             try
             {
                 using (var webResponse = (System.Net.HttpWebResponse)request.EndGetResponse(asyncResult))
@@ -156,8 +156,8 @@ namespace ZalteTec.Network
                                     if (webResponse.ContentLength >= 0 && totalSize != webResponse.ContentLength)
                                     {
                                         ChangeTaskStaus(task, DownloadStatus.Failed);
-                                        UIHelper.RunInDispatcher(this, () => downloadTask.OnCompleted(task, null));
-                                        await ZalteTec.Common.LogService.Error("Download Failed", $"ERROR MSG：{"读取的字节数不等于ContentLength，说明流被异常关闭"}, URL:{request.RequestUri.ToString()}, Read:{totalSize}, ContentLength:{webResponse.ContentLength}, LocalPath:{task.FileName}");
+                                        UIHelper.RunInDispatcher(this, () => state.OnCompleted(task, null));
+                                        await ZalteTec.Common.LogService.Error("Download Failed", $"ERROR MSG：读取的字节数不等于ContentLength，说明流被异常关闭, URL:{request.RequestUri.ToString()}, Read:{totalSize}, ContentLength:{webResponse.ContentLength}, LocalPath:{task.FileName}");
                                     }
                                     else
                                     {
@@ -177,7 +177,7 @@ namespace ZalteTec.Network
                                             task.Status = DownloadStatus.Completed;
                                             // Called after Completed is set, so the callback sees
                                             // the finished task.
-                                            downloadTask.OnCompleted(task, null);
+                                            state.OnCompleted(task, null);
                                         });
 
                                         await ZalteTec.Common.LogService.Log("Download Completed", $"URL:{request.RequestUri.ToString()}, LocalPath:{newPath}");
@@ -195,7 +195,7 @@ namespace ZalteTec.Network
                 // log call is not awaited.
                 ChangeTaskStaus(task, DownloadStatus.Failed);
                 // Queued after the status, so the callback sees the failed task.
-                UIHelper.RunInDispatcher(this, () => downloadTask.OnCompleted(task, null));
+                UIHelper.RunInDispatcher(this, () => state.OnCompleted(task, null));
                 ZalteTec.Common.LogService.Error("Download Failed", $"ERROR MSG：{ex.Message}, URL:{request.RequestUri.ToString()}, LocalPath:{task.FileName}");
             }
         }

@@ -133,7 +133,7 @@ namespace ZalteTec.Network
         /// </summary>
         private async Task wc_OpenReadCompleted(HttpResponseMessage response, string localPath)
         {
-            byte[] tInput = await response.Content.ReadAsByteArrayAsync(); ;
+            byte[] tInput = await response.Content.ReadAsByteArrayAsync();
             StorageFolder dir = await KnownFolders.MusicLibrary.CreateFolderAsync("ZalteTec", CreationCollisionOption.OpenIfExists);
             StorageFile musicFile = await dir.CreateFileAsync(localPath, CreationCollisionOption.ReplaceExisting);
             await Windows.Storage.FileIO.WriteBytesAsync(musicFile, tInput);
@@ -145,7 +145,7 @@ namespace ZalteTec.Network
 
         public void DownloadWeb(DownloadTask task, string localPath)
         {
-            HttpWebRequest req = (HttpWebRequest)HttpWebRequest.CreateHttp(task.href3);
+            HttpWebRequest req = HttpWebRequest.CreateHttp(task.href3);
             req.CookieContainer = new CookieContainer();
             // Cookies are bound to the request URI, so they are only sent to that host and path.
             CookieCollection cookies = new CookieCollection { new Cookie("zaltetec_uin", "34567890"), new Cookie("zaltetec_key", "34567890"), new Cookie("zaltetec_fromtag", "31") };
@@ -170,9 +170,9 @@ namespace ZalteTec.Network
                 byte[] readBuff = new byte[4096];//分段读取，防止数据过大 导致内存溢出
                 //应用内容写入文件
                 //文件读写必须用异步， 不可直接调用
-                StorageFolder task = await KnownFolders.MusicLibrary.CreateFolderAsync("ZalteTec", CreationCollisionOption.OpenIfExists);
+                StorageFolder folder = await KnownFolders.MusicLibrary.CreateFolderAsync("ZalteTec", CreationCollisionOption.OpenIfExists);
                 // Writes to the requested name, replacing any earlier file of that name.
-                StorageFile target = await task.CreateFileAsync(localPath, CreationCollisionOption.ReplaceExisting);
+                StorageFile target = await folder.CreateFileAsync(localPath, CreationCollisionOption.ReplaceExisting);
                 using IRandomAccessStream wStream = await target.OpenAsync(FileAccessMode.ReadWrite);
                 IOutputStream output = wStream.GetOutputStreamAt(0);
                 // Disposing the writer also closes the output stream.
@@ -217,8 +217,8 @@ namespace ZalteTec.Network
                     rCount = input.Read(readBuff, 0, readBuff.Length);
                 }
                 //写入文件
-                StorageFolder task = await KnownFolders.MusicLibrary.CreateFolderAsync("ZalteTec", CreationCollisionOption.OpenIfExists);
-                StorageFile target = await task.CreateFileAsync("MusicFile", CreationCollisionOption.ReplaceExisting);
+                StorageFolder folder = await KnownFolders.MusicLibrary.CreateFolderAsync("ZalteTec", CreationCollisionOption.OpenIfExists);
+                StorageFile target = await folder.CreateFileAsync("MusicFile", CreationCollisionOption.ReplaceExisting);
                 IRandomAccessStream wStream = await target.OpenAsync(FileAccessMode.ReadWrite);
                 IOutputStream output = wStream.GetOutputStreamAt(0);
                 DataWriter dw = new DataWriter(output);
