@@ -17,7 +17,7 @@ namespace ZalteTec.UserControls
         public static readonly DependencyProperty LrcSourceProperty = DependencyProperty.Register("LrcSource", typeof(object), typeof(LyricControl), new PropertyMetadata(null, LrcSourceChanged));
         public object LrcSource
         {
-            get { return (object)GetValue(LrcSourceProperty); }
+            get { return GetValue(LrcSourceProperty); }
             set { SetValue(LrcSourceProperty, value); }
         }
 
@@ -209,15 +209,15 @@ namespace ZalteTec.UserControls
             // line begins nothing matches and nothing is highlighted.
             var line = LrcList.LastOrDefault(x => x.BeginTime <= currentTime);
             if (line == null) return;
-            int temp = LrcList.IndexOf(line);
+            int lineIndex = LrcList.IndexOf(line);
 
-            if (temp == CurrentIndex) return;
+            if (lineIndex == CurrentIndex) return;
 
             // Moving to an earlier line means a seek backwards, which needs a different scroll
             // target.
-            bool upForward = CurrentIndex > temp;
+            bool upForward = CurrentIndex > lineIndex;
 
-            CurrentIndex = temp;
+            CurrentIndex = lineIndex;
 
             lbxLyric.SelectedItem = LrcList[CurrentIndex];
 

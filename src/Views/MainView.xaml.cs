@@ -167,8 +167,7 @@ namespace ZalteTec.Views
                 TargetName = "playgrid",
                 Drop = (s, args) =>
                 {
-                    SolidColorBrush thickness = UIHelper.GetResource("BannerTranspanretBackground") as SolidColorBrush;
-                    playGrid.Background = thickness;
+                    playGrid.Background = UIHelper.GetResource("BannerTranspanretBackground") as SolidColorBrush;
                 },
                 DropEnter = (s, args) =>
                 {
@@ -178,8 +177,7 @@ namespace ZalteTec.Views
                 },
                 DropLeave = (s, args) =>
                 {
-                    SolidColorBrush thickness = UIHelper.GetResource("BannerTranspanretBackground") as SolidColorBrush;
-                    playGrid.Background = thickness;
+                    playGrid.Background = UIHelper.GetResource("BannerTranspanretBackground") as SolidColorBrush;
                 },
                 AllowDropTemplate = Resources["PlayGridAllowDropTemplate"] as Windows.UI.Xaml.DataTemplate
             };
@@ -243,14 +241,14 @@ namespace ZalteTec.Views
                 downloadTarget.Target = downloadbutton;
                 downloadTarget.Drop = (s, args) =>
                 {
-                    SongInfo target = args as SongInfo;
+                    SongInfo song = args as SongInfo;
                     // Only online songs can be downloaded. CanDrop refuses anything else, and this
                     // check repeats that rule in case Drop is reached anyway.
-                    if (target == null || target.songType != SongType.Online)
+                    if (song == null || song.songType != SongType.Online)
                     {
                         return;
                     }
-                    mainViewModel.DownloadSong(target);
+                    mainViewModel.DownloadSong(song);
                 };
 
                 downloadTarget.DropEnter = null;

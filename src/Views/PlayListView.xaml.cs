@@ -124,7 +124,7 @@ namespace ZalteTec.Views
             });
         }
 
-       private void lb(object s, object data)
+       private void SongDropped(object s, object data)
         {
             // Called for any drop target registered under "DragSong", including folder grids, so
             // only the "playgrid" target starts playback.
@@ -156,7 +156,7 @@ namespace ZalteTec.Views
                 DragData = song,
                 DragName = "DragSong",
                 ProhibitDropTemplate = prohibitDragTemplate,
-                Drop = lb
+                Drop = SongDropped
             };
             bool dragd = false;
             if (param != null)

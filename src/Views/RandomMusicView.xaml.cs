@@ -103,8 +103,7 @@ namespace ZalteTec.Views
                 Grid g = sender as Grid;
                 // The Grid's Tag must be a RandMusicType; a null Tag gives a null
                 // CurrentMusicType.
-                RandMusicType music = g.Tag as RandMusicType;
-                viewModel.CurrentMusicType = music;
+                viewModel.CurrentMusicType = g.Tag as RandMusicType;
             }
         }
 
@@ -132,7 +131,7 @@ namespace ZalteTec.Views
             }));
             // The menu is anchored to the tapped button's rectangle so it opens beside the song's
             // row.
-            await menu.ShowForSelectionAsync(UIHelper.GetElementRect(btn as Button));
+            await menu.ShowForSelectionAsync(UIHelper.GetElementRect(btn));
         }
 
         private void OpenClose_Checked(object sender, RoutedEventArgs e)
@@ -176,10 +175,10 @@ namespace ZalteTec.Views
             var param = GetDragParam(border, song);
             if (param != null)
             {
-                // DoDrag yields false when the drop style was not applied; the row's play button
+                // DoDrag yields false when the press did not become a drag; the row's play button
                 // is then shown again.
-                bool applyStyle = await behavior.DoDrag(param, e);
-                if (!applyStyle)
+                bool dragged = await behavior.DoDrag(param, e);
+                if (!dragged)
                 {
                     //还原按钮状态
                     ToggleTextControl play = border.FindName("PlayBtn") as ToggleTextControl;
