@@ -223,8 +223,8 @@ namespace ZalteTec.ViewModels
                 //判断歌词是否对应当前播放的歌曲
                 if (song == SelectSong)
                 {
-                    string songname;
-                    MusicLyricSource = client.ParseLyric(x.Data.ToString(), out songname);
+                    string lyricContent;
+                    MusicLyricSource = client.ParseLyric(x.Data.ToString(), out lyricContent);
                     //保存歌词到本地
                     if (MusicLyricSource != null && MusicLyricSource.Count > 0)
                     {
@@ -232,7 +232,7 @@ namespace ZalteTec.ViewModels
                         // file so the .lrc lookup finds it next time.
                         if (song.songType == SongType.Local)
                         {
-                            await ProtocolLyric.SaveLyric(songname, song.LocalPath);
+                            await ProtocolLyric.SaveLyric(lyricContent, song.LocalPath);
                         }
                     }
                 }
@@ -366,7 +366,7 @@ namespace ZalteTec.ViewModels
         /// </summary>
         public async Task PlayAsync()
         {
-            if ((SelectSong == null))
+            if (SelectSong == null)
             {
                 // With nothing selected, the list for the current view is asked to start playing
                 // instead.

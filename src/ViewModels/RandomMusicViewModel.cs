@@ -371,7 +371,7 @@ namespace ZalteTec.ViewModels
             {
                 SelectSong = CurrentPlayMusicType.randMusicModels[CurrentPlayMusicType.randMusicModels.Count - 1];
                 return true;
-            };
+            }
             int index = CurrentPlayMusicType.randMusicModels.IndexOf(SelectSong);
             // At the first song, previous does nothing; there is no wrap or fetch backwards.
             if (index > 0)

@@ -201,7 +201,7 @@ namespace ZalteTec.ViewModels
             {
                 SelectSong = SearchResults[SearchResults.Count - 1];
                 return true;
-            };
+            }
             int index = SearchResults.IndexOf(SelectSong);
             // At the first result, or a song not in the list, previous does nothing.
             if (index > 0)

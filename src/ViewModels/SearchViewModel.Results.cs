@@ -35,7 +35,7 @@ namespace ZalteTec.ViewModels
 		public bool ShowShare { get { return false; } }
 		public bool ShowFavourite { get { return false; } }
 
-		Random randomSong = new Random();
+		Random random = new Random();
 
 		/// <summary>
 		/// Null when the list is empty.
@@ -47,7 +47,7 @@ namespace ZalteTec.ViewModels
 				if(this.SongList.Count>0)
 				{
 					// The upper bound is exclusive, so with 5 songs num is 0 to 4.
-					var num=randomSong.Next(0, this.SongList.Count);
+					var num=random.Next(0, this.SongList.Count);
 					return this.SongList[num];
 				}
 				return null;
