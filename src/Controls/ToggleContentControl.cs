@@ -74,7 +74,7 @@ namespace ZalteTec.Controls
         private Action LoadedAcion;
         private bool isStart = false;
 
-        private bool IsOn = false;
+        private bool IsOffContentShow = false;
 
         public ToggleContentControl()
         {
@@ -139,9 +139,7 @@ namespace ZalteTec.Controls
             }
             if (ShowOffContentStory != null)
             {
-                // IsOn is true while the off view is shown; the names are inverted relative to the
-                // storyboards.
-                IsOn = true;
+                IsOffContentShow = true;
                 ShowOffContentStory.Begin();
             }
             collapseTimer.Stop();
@@ -150,17 +148,17 @@ namespace ZalteTec.Controls
 
         void ShowOffContentStory_Completed(object sender, object e)
         {
-            IsOn = true;
+            IsOffContentShow = true;
         }
 
         void ShowOnContentStory_Completed(object sender, object e)
         {
-            IsOn = false;
+            IsOffContentShow = false;
         }
 
         void _contentPresenter_PointerEntered(object sender, PointerRoutedEventArgs e)
         {
-            if (IsOn)
+            if (IsOffContentShow)
             {
                 return;
             }
@@ -171,7 +169,7 @@ namespace ZalteTec.Controls
 
         void _contentPresenter_PointerExited(object sender, PointerRoutedEventArgs e)
         {
-            if (IsOn)
+            if (IsOffContentShow)
             {
                 return;
             }
@@ -181,15 +179,15 @@ namespace ZalteTec.Controls
         void ShowBtn()
         {
             isStart = false;
-            // Show does nothing while the on view is already visible (IsOn false), which also
-            // keeps the group manager from re-adding the control.
-            if (!IsOn)
+            // Show does nothing while the on view is already visible (IsOffContentShow false),
+            // which also keeps the group manager from re-adding the control.
+            if (!IsOffContentShow)
             {
                 return;
             }
             if (ShowOnContentStory!=null)
             {
-                IsOn = false;
+                IsOffContentShow = false;
                 ShowOnContentStory.Begin();
             }
             collapseTimer.Start();
@@ -221,7 +219,7 @@ namespace ZalteTec.Controls
 
             if (ShowOffContentStory != null)
             {
-                IsOn = true;
+                IsOffContentShow = true;
                 ShowOffContentStory.Begin();
             }
         }

@@ -22,11 +22,11 @@ namespace ZalteTec.Models
 
         /// <summary>
         /// Hides List's GetEnumerator so enumeration through this type returns
-        /// IEnumerator&lt;object&gt;; the cast succeeds because List's enumerator implements it.
+        /// IEnumerator&lt;object&gt;, which List's enumerator implements.
         /// </summary>
         public new IEnumerator<object> GetEnumerator()
         {
-            return (IEnumerator<object>)base.GetEnumerator();
+            return base.GetEnumerator();
         }
 
         public GroupList(string key)
