@@ -2,7 +2,6 @@ using Windows.Foundation;
 using Windows.Foundation.Collections;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
-using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Navigation;
 using ZalteTec.Common;
 using ZalteTec.ViewModels;
