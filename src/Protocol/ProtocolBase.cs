@@ -89,8 +89,7 @@ namespace ZalteTec.Protocol
                         MemoryStream msUnCom = new MemoryStream();
                         while (-1 != (num = inputStream.Read()))
                         {
-                            byte value = (byte)num;
-                            msUnCom.WriteByte(value);
+                            msUnCom.WriteByte((byte)num);
                         }
                         inputStream.Close();
 

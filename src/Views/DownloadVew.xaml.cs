@@ -171,12 +171,12 @@ namespace ZalteTec.Views
                 switch (task.Status)
                 {
                     case Models.Enum.DownloadStatus.Start:
-                        option.Label = ("停止");
+                        option.Label = "停止";
                         break;
                     case Models.Enum.DownloadStatus.Pause:
                     case Models.Enum.DownloadStatus.Stop:
                     case Models.Enum.DownloadStatus.Failed:
-                        option.Label = ("开始");
+                        option.Label = "开始";
                         break;
                 }
                 menu.Commands.Add(option);

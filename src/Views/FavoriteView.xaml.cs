@@ -150,7 +150,7 @@ namespace ZalteTec.Views
 
         async private void btnPopup_Click(object sender, RoutedEventArgs e)
         {
-            var btn = (sender as Button);
+            var btn = sender as Button;
             var song = btn.Tag as SongInfo;
             PopupMenu menu = new PopupMenu();
             menu.Commands.Add(new UICommand("添加到我的列表",

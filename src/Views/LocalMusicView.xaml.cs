@@ -321,7 +321,7 @@ namespace ZalteTec.Views
         private async void btnPopup_Click(object sender, RoutedEventArgs e)
         {
             Button popupBtn = sender as Button;
-            SongInfo song = (popupBtn.Tag) as SongInfo;
+            SongInfo song = popupBtn.Tag as SongInfo;
             PopupMenu menu = new PopupMenu();
             menu.Commands.Add(new UICommand("添加到我的列表", (o) => {
                 // Menu commands are raised outside the page's UI flow, so changes to the view
@@ -363,7 +363,7 @@ namespace ZalteTec.Views
             DataTemplate allowDropTemplate= UIHelper.GetResource("AllowDropTemplate") as DataTemplate;
             DataTemplate prohibitDropTemplate = UIHelper.GetResource("ProhibitDropTemplate") as DataTemplate;
             Grid gd = sender as Grid;
-            SongInfo song = (gd.Tag) as SongInfo;
+            SongInfo song = gd.Tag as SongInfo;
             // No drag starts without the allow-drop template or a song; a missing prohibit
             // template is passed on as null.
             if (allowDropTemplate != null && song != null)
